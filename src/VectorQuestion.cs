@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class VectorQuestion {
+	public QuickAtomData atom;
+	public TailPosition[] tailPositions;
+}
