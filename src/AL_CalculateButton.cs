@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SampleClassLibrary;
 using System.Xml.Serialization;
 
 public class AL_CalculateButton : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Atomic;
 
 [RequireComponent(typeof(Rigidbody))]
 public class FH_ChargedParticle : MonoBehaviour {

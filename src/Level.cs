@@ -8,7 +8,13 @@ public enum ResearchCondition
 	All = -1,
 	Control = 0,
 	Observational = 1,
-	Interactive = 2
+	Interactive = 2,
+	NonEmbodied = 3,
+	Gamified = 4,
+	Treatment = 5,
+	Text = 6,
+	A = 7,
+	Narrative = 8
 }
 
 public class Level : MonoBehaviour {

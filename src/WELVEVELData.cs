@@ -142,6 +142,7 @@ public class WELVEVELData : MonoBehaviour
 		myLogData += EncodeCSV(eventData) + ",";
 		myLogData += EncodeCSV(Application.loadedLevelName);
 		myLogData += System.Environment.NewLine;
+		_logDump += myLogData;
 		return true;
 	}
 
