@@ -74,6 +74,67 @@ public static partial class Scenes
 		return b;
 	}
 
+	/// <summary>An atom with seven proton, electron and neutron spheres (each electron an orbit with
+	/// an "electron" child and its trail), count texts, seven vector digits and, for an AL_Atom,
+	/// seven electron counters.</summary>
+	public static T Atom<T>(string name, Transform parent, Vector3 localPosition) where T : ET_Atom
+	{
+		T atom = Obj(name, parent, localPosition).AddComponent<T>();
+		Transform t = atom.transform;
+		atom.protons = new GameObject[7];
+		atom.electrons = new GameObject[7];
+		atom.neutrons = new GameObject[7];
+		atom.VectorText = new TextMesh[7];
+		for (int i = 0; i < 7; i++)
+		{
+			atom.protons[i] = Solid("Proton" + i, t, new Vector3(0.2f * (i % 3), 0.2f * (i / 3), 0));
+			atom.neutrons[i] = Solid("Neutron" + i, t, new Vector3(-0.2f * (i % 3), 0.2f * (i / 3), 0));
+			atom.electrons[i] = Obj("Orbit" + i, t);
+			Anim(atom.electrons[i], "Orbit", 2f);
+			Solid("electron", atom.electrons[i].transform, new Vector3(1.2f, 0, 0)).AddComponent<TrailRenderer>();
+			atom.VectorText[i] = Add<TextMesh>("Digit" + i, t, new Vector3(-1.5f + 0.4f * i, -2, 0));
+		}
+		atom.countText = Add<TextMesh>("CountText", t, new Vector3(0.4f, 1.6f, 0));
+		atom.countTextSign = Add<TextMesh>("CountTextSign", t, new Vector3(-0.4f, 1.6f, 0));
+		AL_Atom al = atom as AL_Atom;
+		if (al != null)
+		{
+			al.eCountSpheres = new GameObject[7];
+			for (int i = 0; i < 7; i++) al.eCountSpheres[i] = Solid("ElectronCounter" + i, t, new Vector3(1.8f, 0.3f * i - 1, 0));
+		}
+		return atom;
+	}
+
+	/// <summary>The cogs that SpinCogs.instance ramps: one spun, one with an animated texture.</summary>
+	public static SpinCogs Cogs(Transform parent)
+	{
+		SpinCogs cogs = Obj("Cogs", parent, new Vector3(6, 4, 0)).AddComponent<SpinCogs>();
+		GameObject spun = Obj("Cog", cogs.transform);
+		spun.tag = SpinCogs.cogs;
+		spun.AddComponent<SpinAnimation>().z = true;
+		GameObject animated = Obj("CogTexture", cogs.transform);
+		animated.tag = SpinCogs.cogs;
+		animated.AddComponent<Renderer>();
+		animated.AddComponent<AnimatedTexture>().frames = new[] { Tex("Cog0"), Tex("Cog1") };
+		return cogs;
+	}
+
+	/// <summary>The "3dArrow" prefab that Resources.Load gives: body, head and sphere.</summary>
+	public static GameObject ArrowPrefab()
+	{
+		GameObject arrow = new GameObject("3dArrow");
+		AM_ArrowParameters parts = arrow.AddComponent<AM_ArrowParameters>();
+		parts.body = Obj("Body", arrow.transform, new Vector3(0, 0.5f, 0));
+		parts.head = Obj("Head", arrow.transform, new Vector3(0, 1, 0));
+		parts.sphere = Obj("Sphere", arrow.transform);
+		foreach (GameObject part in new[] { parts.body, parts.head, parts.sphere }) part.AddComponent<Renderer>();
+		parts.arrowMat = Mat("ArrowMaterial", Color.red);
+		parts.traceMat = Mat("TraceMaterial", Color.grey);
+		Host.MakePrefab(arrow);
+		Host.AddResource("3dArrow", arrow);
+		return arrow;
+	}
+
 	/// <summary>The index of the section of that name in the scene's Game.</summary>
 	public static int Section(string name)
 	{
@@ -193,6 +254,8 @@ public static partial class Scenes
 	static void Lesson()
 	{
 		Game game = Frame(null);
+		ArrowPrefab();
+		Cogs(null);
 		Transform root = Obj("Levels", null).transform;
 		List<Level> levels = new List<Level>();
 		levels.Add(Intro(root));
