@@ -259,19 +259,22 @@ public static partial class Scenes
 		Transform root = Obj("Levels", null).transform;
 		List<Level> levels = new List<Level>();
 		levels.Add(Intro(root));
-		// pretest questionnaire
+		levels.Add(Pretest(root));
 		levels.Add(TextCards(root));
 		levels.Add(Movie(root));
-		// atom charge
-		// field meter
-		// vectors
-		// two particles
-		// field hockey
-		// balloon rubbing, balloon induction
-		// lightning
-		// assessment
-		// posttest questionnaire
+		levels.Add(AtomCharge(root));
+		levels.Add(FieldMeter(root));
+		levels.Add(Vectors(root));
+		levels.Add(TwoParticles(root));
+		levels.Add(FieldHockey(root));
+		levels.Add(BalloonRubbing(root));
+		levels.Add(BalloonInduction(root));
+		levels.Add(Lightning(root));
+		levels.Add(Assessment(root));
+		levels.Add(Posttest(root));
 		game.levels = levels.ToArray();
+		game.pretestSection = levels.FindIndex(l => l.name == "Pretest");
+		game.posttestSection = levels.FindIndex(l => l.name == "Posttest");
 		foreach (Level l in levels) l.gameObject.SetActive(false);
 		MenuPrompt(Obj("Canvas", null).transform);
 	}
@@ -293,9 +296,9 @@ public static partial class Scenes
 		deck.graphics = Solid("CardGraphics", deck.transform, new Vector3(0, 1, 1));
 		deck.cards = new[]
 		{
-			new TextCard { image = Tex("Welcome"), voiceOverAudio = Clip("WelcomeNarration", 2f) },
-			new TextCard { image = Tex("WatchTheExamples"), voiceOverAudio = Clip("WatchNarration", 2f), condition = ResearchCondition.Observational },
-			new TextCard { image = Tex("TryItYourself"), voiceOverAudio = Clip("TryNarration", 2f), condition = ResearchCondition.Interactive },
+			new TextCard { image = Tex("Welcome"), voiceOverAudio = Clip("WelcomeNarration", 5f) },
+			new TextCard { image = Tex("WatchTheExamples"), voiceOverAudio = Clip("WatchNarration", 5f), condition = ResearchCondition.Observational },
+			new TextCard { image = Tex("TryItYourself"), voiceOverAudio = Clip("TryNarration", 5f), condition = ResearchCondition.Interactive },
 			new TextCard { image = Tex("LetsBegin") },
 		};
 		Button("PreviousButton", deck.transform, new Vector3(-3, -4, 0), "PreviousCard");

@@ -155,10 +155,10 @@ public class AL_AtomLevel : Level {
 		}
 		
 		// A fixed placeholder atom with "?" labels is shown until the first LoadAtom sets real
-		// counts.
+		// counts. It is one electron short of full, so the help cards can add one.
 		atom.protonCount = 7;
 		atom.neutronCount = 7;
-		atom.electronCount = 7;
+		atom.electronCount = 6;
 		atom.UpdateAtomSpheres();
 		atom.countText.text = "?";
 		atom.countTextSign.text = "?";
@@ -761,14 +761,13 @@ public class AL_AtomLevel : Level {
 		// calling NextAtom after a win.
 		LoadAtom(0);
 		
-		// One worked example runs per atom, so all atoms are demonstrated before DoWinGame.
+		// One worked example runs per atom, so all atoms are demonstrated before the last one's
+		// NextAtom starts DoWinGame.
 		for(int i = 0; i < atoms.Length; i++) {
 			Debug.Log(atoms.Length.ToString());
 			yield return StartCoroutine("WorkedExample");
 			yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
 		}
-		
-		StartCoroutine("DoWinGame");
 		
 		yield break;
 	}

@@ -94,8 +94,8 @@ public class AM_ArrowMakerLevel : Level
     /// <summary>
     /// Numbering is "question.vector of total". Outside the observational condition, worked
     /// questions show no number and the rest are counted from 1. For example, with 1 worked
-    /// question, currentAtom 3 and vector 0 shows "3.1", out of questions.Length -
-    /// numberOfTraceAtoms.
+    /// question, currentAtom 3 and vector 0 shows "3.1", out of the questions.Length -
+    /// numberOfWorkedTraceAtoms numbered ones.
     /// </summary>
     public void UpdateQuestionText()
     {
@@ -111,7 +111,7 @@ public class AM_ArrowMakerLevel : Level
             }
             else
             {
-                questionNumber.text = (currentAtom - numberOfWorkedTraceAtoms + 1) + "." + (currentVector + 1) + " of " + (questions.Length - numberOfTraceAtoms);
+                questionNumber.text = (currentAtom - numberOfWorkedTraceAtoms + 1) + "." + (currentVector + 1) + " of " + (questions.Length - numberOfWorkedTraceAtoms);
             }
         }
     }

@@ -80,6 +80,7 @@ public class BalloonMovement : MonoBehaviour {
 		lastPosition = this.transform.position;
 		
 		
+		avgSpeed = 0;
 		for( int i = 0; i < m_avgSpeed.Length; i ++ ) {
 			avgSpeed += m_avgSpeed[i];
 		}

@@ -137,6 +137,7 @@ public class ET_DragIon : MonoBehaviour
                     WELVEVELData.instance.Log(Game.instance.userID, "ET_DragStart", gameObject.name + "|" + WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldPosition);
                 }
                 isDrag = true;
+                StartCoroutine("moveToMouse");
                 if (Game.instance.sounds.dragStart != null)
                 {
                     AudioSource.PlayClipAtPoint(Game.instance.sounds.dragStart, Camera.main.transform.position, Game.instance.options.FXVolume);

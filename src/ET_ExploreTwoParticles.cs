@@ -248,6 +248,7 @@ public class ET_ExploreTwoParticles : Level
         // Passing the last question ends the lesson instead of loading a question.
         if (currentAtom > questions.Length - 1)
         {
+            currentAtom = questions.Length - 1;
             NextSection();
             return;
         }
@@ -455,6 +456,7 @@ public class ET_ExploreTwoParticles : Level
 
              currentAtom++;
          }
+         currentAtom = questions.Length - 1;
          
          yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
 
@@ -660,17 +662,17 @@ public class ET_ExploreTwoParticles : Level
 
             float x = Mathf.Abs(meterValue);
             // Example: 12345.6 gives s "12345.600", so the digits show 1, 2, '.', 3. x % 100 is
-            // 45.6, powerString is "12300", and the exponent slot shows 4.
+            // 45.6, powerString is "12300", and the exponent slot shows 3 (12.3E3).
             string powerString = string.Empty + ((float)(x - (x % 100)));
             
-            numbers[5].text = string.Empty + (powerString.Length-1);
+            numbers[5].text = string.Empty + (powerString.Length-2);
         }
         else
         {
 
             // Example: 3.14159 becomes "03.1416". The loop stops one short of the end, so only
             // "03.141" reaches numbers[0..5].
-            string s = string.Format("{0:00.000#}", Mathf.Abs(meterValue));
+            string s = string.Format("{0:00.0000}", Mathf.Abs(meterValue));
 
             numbers[4].GetComponent<Renderer>().material.color = Color.yellow;
             numbers[5].GetComponent<Renderer>().material.color = Color.yellow;

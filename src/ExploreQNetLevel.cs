@@ -379,9 +379,9 @@ public class ExploreQNetLevel : Level {
 			
 			// do the current question
 			yield return StartCoroutine("WorkedExample");
-			// if the loop is at the end, bail out here
+			// if the loop is at the end, bail out here: DoAtomVictory has already run WinGame
 			if(isAllWin())
-				break;
+				yield break;
 			// then make it from one to the next atom, with a gap in between.
 			yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
 		}

@@ -272,13 +272,14 @@ public class FieldHockeyLevel : Level {
     
     //progress through each question one at a time
     currentBoard = 0;
-    // The loop advances only through WorkedExample's success path; a board without example data
-    // ends the run.
+    // The loop advances only through WorkedExample's success path; once every board is won DoSuccess
+    // ends the level, and a board without example data ends the run.
     while(currentBoard < boards.Length)
     {
       yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
       if(currentBoard >= exampleData.Length) {break;}
       yield return StartCoroutine("WorkedExample");
+      if(isAllWin()) {yield break;}
     
     }
     yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);

@@ -136,7 +136,7 @@ public class ForceMeter : MonoBehaviour {
         }
 
         // Large values show two digits, a point, one digit, then a red E and an exponent. For
-        // 1234.5 that reads 1 2 . 3 E 3.
+        // 1234.5 that reads 1 2 . 3 E 2.
         if (Mathf.Abs(meterValue) > 99.998)
         {
             string it = string.Format("{0:00.000}", Mathf.Abs(meterValue));
@@ -149,10 +149,10 @@ public class ForceMeter : MonoBehaviour {
             numbers[4].GetComponent<Renderer>().material.color = Color.red;
             numbers[5].GetComponent<Renderer>().material.color = Color.red;
             float meterCmp = Mathf.Abs(meterValue);
-            // The value is rounded down to hundreds and its digit count minus one is used: 1200
-            // has four digits, giving 3.
+            // The value is rounded down to hundreds and its digit count minus two is used, since
+            // two digits stand before the point: 1200 has four digits, giving 2.
             string exponent = string.Empty + (meterCmp - (meterCmp % 100));
-            numbers[5].text = string.Empty + (exponent.Length - 1);
+            numbers[5].text = string.Empty + (exponent.Length - 2);
         }
         else
         {

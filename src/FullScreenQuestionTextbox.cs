@@ -118,7 +118,7 @@ public class FullScreenQuestionTextbox : Level {
 			}
 			Reset();
 		}
-		else if (Event.current.type == EventType.KeyDown) {
+		else if (show && Event.current.type == EventType.KeyDown) {
 			// PageUp and PageDown save the first unsaved question on the page.
 			if (currentEvent.keyCode == KeyCode.PageUp || currentEvent.keyCode == KeyCode.PageDown) {
 				SaveQuestion();

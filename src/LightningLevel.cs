@@ -249,10 +249,9 @@ public class LightningLevel : Level {
 		
 		if(WELVEVELData.instance != null) {
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_Attempts", _attempts.ToString());
-			// lives and _attempts are ints, so the division truncates before scaling: 2 lives over
-			// 3 attempts logs 0. Zero attempts throws.
-			WELVEVELData.instance.Log(Game.instance.userID, "LL_HitRate", (100f * (dragon.lives / _attempts)).ToString());
-			WELVEVELData.instance.Log(Game.instance.userID, "LL_Efficiency", (100f * (dragon.lives / _attempts) * secondsRemaining).ToString());
+			// Each hit took one of the dragon's three lives, so the hits are the lives it lost.
+			WELVEVELData.instance.Log(Game.instance.userID, "LL_HitRate", (100f * (3 - dragon.lives) / _attempts).ToString());
+			WELVEVELData.instance.Log(Game.instance.userID, "LL_Efficiency", (100f * (3 - dragon.lives) / _attempts * secondsRemaining).ToString());
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_SecondsRemaining", secondsRemaining.ToString());
 
 

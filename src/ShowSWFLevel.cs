@@ -112,7 +112,7 @@ public class ShowSWFLevel : Level {
 			}
 			else Debug.LogError("ERROR: no movie sound");
 			
-			while(movTexture.isPlaying)
+			while(movTexture.isPlaying || isPaused)
 				yield return null;
 		}
 		if(WELVEVELData.instance != null)

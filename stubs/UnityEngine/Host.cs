@@ -116,9 +116,10 @@ namespace UnityEngine
 				foreach (Component c in g.components)
 				{
 					string text = null;
-					if (c is TextMesh) text = ((TextMesh)c).text;
+					if (c is TextMesh) text = g.GetComponent<Renderer>() == null || g.GetComponent<Renderer>().enabled ? ((TextMesh)c).text : null;
 					else if (c is UI.Text && ((UI.Text)c).enabled) text = ((UI.Text)c).text;
-					else if (c is Renderer && ((Renderer)c).enabled && cam != null && cam.Sees(g.transform.position)) text = "";
+					else if (c is Renderer && ((Renderer)c).enabled && cam != null && cam.Sees(g.transform.position))
+						text = ((Renderer)c).material.mainTexture != null ? "[" + ((Renderer)c).material.mainTexture.name + "]" : "";
 					if (text == null) continue;
 					sb.Append(g.name);
 					if (text.Length > 0) sb.Append(": ").Append(text.Replace("\n", " / "));
@@ -470,7 +471,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		static bool stepping;
 		static void Step(Coroutine c)
 		{
 			bool more;

@@ -162,8 +162,19 @@ namespace UnityEngine
 		public void Play() { if (clip != null) isPlaying = true; }
 		public void Stop() { isPlaying = false; time = 0f; }
 		public void Pause() { isPlaying = false; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
+		/// <summary>As Unity: a "One shot audio" object plays the clip and is destroyed at its end.</summary>
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+		{
+			if (clip == null) return;
+			GameObject g = new GameObject("One shot audio");
+			g.transform.position = position;
+			AudioSource source = g.AddComponent<AudioSource>();
+			source.clip = clip;
+			source.volume = volume;
+			source.Play();
+			Object.Destroy(g, clip.length * Mathf.Max(Time.timeScale, 0.01f));
+		}
 
 		void ITicking.Tick()
 		{

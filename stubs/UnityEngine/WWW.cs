@@ -1,6 +1,6 @@
 // Part of the stand-in for the Unity engine: WWW and WWWForm, Unity's old web request classes.
-// Requests are real HTTP through one shared HttpClient with the default handler, so the standard
-// http_proxy / https_proxy / no_proxy environment settings apply.
+// Requests are real HTTP through an HttpClient with the default handler, one a request, so the
+// standard http_proxy / https_proxy / no_proxy settings (HttpClient.DefaultProxy) apply.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +18,6 @@ namespace UnityEngine
 	/// </summary>
 	public class WWW
 	{
-		private static readonly HttpClient client = new HttpClient();
-
 		private volatile bool done;
 		private byte[] body = new byte[0];
 		private string failure;
@@ -94,6 +92,7 @@ namespace UnityEngine
 			try
 			{
 				using (request)
+				using (HttpClient client = new HttpClient())
 				using (HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false))
 				{
 					byte[] content = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);

@@ -27,7 +27,7 @@ public static class Harness
 	public static void GoToSection(string name)
 	{
 		Until(() => Game.instance.levels[0].gameObject.activeSelf && Game.instance.fader.cutoff == 1f);
-		Game.instance.LoadSectionNum(Scenes.Section(name));
+		if (Scenes.Section(name) != 0) Game.instance.LoadSectionNum(Scenes.Section(name));
 		Until(() => Game.instance.levels[Scenes.Section(name)].gameObject.activeSelf && Game.instance.fader.cutoff == 1f);
 	}
 
