@@ -30,7 +30,8 @@ public static partial class Scenes
 	static Level AtomCharge(Transform root)
 	{
 		AL_AtomLevel level = Obj("AtomCharge", root).AddComponent<AL_AtomLevel>();
-		level.conditions = new[] { ResearchCondition.All };
+		// The conditions its Reset runs a flow for; NonEmbodied's skip from Reset is refused mid-load.
+		level.conditions = new[] { ResearchCondition.Interactive, ResearchCondition.Observational, ResearchCondition.Gamified };
 		Transform t = level.transform;
 		Host.Find("Game").GetComponent<Game>().atomLevel = level;
 		level.ServerConnector = Host.Find("ServerConnector");

@@ -5,7 +5,7 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// <summary>A digit or sign text with the renderer the meter recolours.</summary>
-	static TextMesh Digit(string name, Transform parent, Vector3 localPosition)
+	static TextMesh MeterText(string name, Transform parent, Vector3 localPosition)
 	{
 		TextMesh t = Add<TextMesh>(name, parent, localPosition);
 		t.gameObject.AddComponent<Renderer>();
@@ -41,8 +41,8 @@ public static partial class Scenes
 		meter.meterMax = 10;
 		meter.needle = Solid("Needle", meter.transform, new Vector3(0, 0.3f, 0)).transform;
 		meter.numbers = new TextMesh[6];
-		for (int i = 0; i < 6; i++) meter.numbers[i] = Digit("MeterDigit" + i, meter.transform, new Vector3(-0.6f + 0.25f * i, -0.5f, 0));
-		meter.numberSign = Digit("MeterSign", meter.transform, new Vector3(-0.85f, -0.5f, 0));
+		for (int i = 0; i < 6; i++) meter.numbers[i] = MeterText("MeterDigit" + i, meter.transform, new Vector3(-0.6f + 0.25f * i, -0.5f, 0));
+		meter.numberSign = MeterText("MeterSign", meter.transform, new Vector3(-0.85f, -0.5f, 0));
 		meter.limitParticles = Add<ParticleSystem>("LimitParticles", meter.transform, Vector3.zero);
 		meter.Hide();
 
@@ -56,9 +56,8 @@ public static partial class Scenes
 		equation.eMod = equation.qMod = equation.rMod = 1;
 
 		level.goalText = new TextMesh[5];
-		for (int i = 0; i < 5; i++) level.goalText[i] = Digit("GoalDigit" + i, t, new Vector3(3.5f + 0.25f * i, 4, 0));
-		level.goalChargeSign = Digit("GoalSign", t, new Vector3(3.25f, 4, 0));
-		level.chargeSign = Digit("ChargeSign", t, new Vector3(-2.4f, 1.6f, 0));
+		for (int i = 0; i < 5; i++) level.goalText[i] = MeterText("GoalDigit" + i, t, new Vector3(3.5f + 0.25f * i, 4, 0));
+		level.goalChargeSign = MeterText("GoalSign", t, new Vector3(3.25f, 4, 0));
 		level.questionNumber = Add<TextMesh>("QuestionNumber", t, new Vector3(-5.5f, 4.5f, 0));
 
 		level.interactiveHelpCards = HelpCards("FieldMeterHelp", t, 3);

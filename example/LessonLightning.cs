@@ -109,7 +109,8 @@ public static partial class Scenes
 		level._PauseBackground.SetActive(false);
 		level.interactiveHelpCards = HelpCards("LightningHelp", t, 8);
 		level.interactiveHelpCards.SetActive(false);
-		level.simDropTimes = new float[] { 12, 25, 35, 50, 60, 80 };
+		level.ChargeSeparationChargesPerSecond = 0.25f;
+		level.simDropTimes = new float[] { 6, 14, 20, 28, 34, 50 };
 		return level;
 	}
 }

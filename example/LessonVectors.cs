@@ -36,16 +36,12 @@ public static partial class Scenes
 
 		level.equation = Obj("Equation", t, new Vector3(4, -4, 0)).AddComponent<EquationBalancer>();
 		level.equation.eMod = level.equation.qMod = level.equation.rMod = 1f;
-		level.equation.eObject = Add<TextMesh>("EquationE", level.equation.transform, Vector3.zero).gameObject;
-		level.equation.qObject = Add<TextMesh>("EquationQ", level.equation.transform, new Vector3(1, 0, 0)).gameObject;
-		level.equation.rObject = Add<TextMesh>("EquationR", level.equation.transform, new Vector3(2, 0, 0)).gameObject;
-		level.equation.eObject.GetComponent<TextMesh>().text = "E";
-		level.equation.qObject.GetComponent<TextMesh>().text = "kq";
-		level.equation.rObject.GetComponent<TextMesh>().text = "r²";
+		level.equation.eObject = VectorsLabel("EquationE", level.equation.transform, Vector3.zero, "E");
+		level.equation.qObject = VectorsLabel("EquationQ", level.equation.transform, new Vector3(1, 0, 0), "kq");
+		level.equation.rObject = VectorsLabel("EquationR", level.equation.transform, new Vector3(2, 0, 0), "r²");
 
 		level.questionNumber = Add<TextMesh>("QuestionNumber", t, new Vector3(0, 4.5f, 0));
-		level.quadrantHint = Add<TextMesh>("QuadrantHint", t, new Vector3(0, -4.5f, 0)).gameObject;
-		level.quadrantHint.GetComponent<TextMesh>().text = "Look in the opposite quadrant";
+		level.quadrantHint = VectorsLabel("QuadrantHint", t, new Vector3(0, -4.5f, 0), "Look in the opposite quadrant");
 		level.quadrantHint.SetActive(false);
 		level.interactiveHelpCards = HelpCards("VectorHelp", t, 6);
 		level.interactiveHelpCards.SetActive(false);
@@ -57,14 +53,21 @@ public static partial class Scenes
 		// atom), 2 drawn from scratch (+2, two tails, the second inheriting the first's target).
 		level.questions = new[]
 		{
-			Question(3, 1, 1.5f, new TailPosition()),
-			Question(1, 3, 1f, new TailPosition { position = new Vector3(0, 1, 0) }),
-			Question(4, 2, 0f, new TailPosition { position = new Vector3(1, 1, 0), targetCharge = 2f }, new TailPosition { position = new Vector3(-1, -1, 0) }),
+			VectorsQuestion(3, 1, 1.5f, new TailPosition()),
+			VectorsQuestion(1, 3, 1f, new TailPosition { position = new Vector3(0, 1, 0) }),
+			VectorsQuestion(4, 2, 0f, new TailPosition { position = new Vector3(1, 1, 0), targetCharge = 2f }, new TailPosition { position = new Vector3(-1, -1, 0) }),
 		};
 		return level;
 	}
 
-	static VectorQuestion Question(int protons, int electrons, float targetCharge, params TailPosition[] tails)
+	static GameObject VectorsLabel(string name, Transform parent, Vector3 localPosition, string text)
+	{
+		TextMesh mesh = Add<TextMesh>(name, parent, localPosition);
+		mesh.text = text;
+		return mesh.gameObject;
+	}
+
+	static VectorQuestion VectorsQuestion(int protons, int electrons, float targetCharge, params TailPosition[] tails)
 	{
 		return new VectorQuestion { atom = new QuickAtomData { numberOfProtons = protons, numberOfElectrons = electrons, targetCharge = targetCharge }, tailPositions = tails };
 	}

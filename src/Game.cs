@@ -499,8 +499,7 @@ public class Game : MonoBehaviour {
 
         yield return new WaitForSeconds(instance.options.delayTimes.timeToShowFader);
 
-		// The loop stops one short of levels.Length, so the last level is never deactivated here.
-		for(int i = 0; i < levels.Length-1; i++) {
+		for(int i = 0; i < levels.Length; i++) {
 			Level tempObject = levels[i];
 			tempObject.gameObject.SetActive(false);
 		}

@@ -8,16 +8,22 @@ public class AtomChargeTests
 	static AL_AtomLevel Level { get { return Game.instance.atomLevel; } }
 	static int Count(string e) { return Harness.Events().Count(x => x == e); }
 
-	/// <summary>The lesson at the atom section, its flow stopped, the learner's input on and the
-	/// count's pauses short.</summary>
+	/// <summary>The lesson at the atom section with the count's pauses short.</summary>
+	static void Quick(ResearchCondition condition)
+	{
+		Harness.Start(1, condition);
+		DelayTimes d = Game.instance.options.delayTimes;
+		d.delayBetweenItemsWithinQuestion = d.delayBetweenQuestions = d.delayBeforeWorkedExampleStarts = 0.1f;
+		d.countDelayBetweenGlows = 0.05f;
+		Level.countSpeed = 0.1f;
+		Harness.GoToSection("AtomCharge");
+	}
+
+	/// <summary>Quick, the flow stopped and the learner's input on.</summary>
 	static AL_AtomLevel Take()
 	{
-		Harness.Start(1);
-		Harness.GoToSection("AtomCharge");
+		Quick(ResearchCondition.Interactive);
 		Level.StopAllCoroutines();
-		Game.instance.options.delayTimes.delayBetweenItemsWithinQuestion = 0.1f;
-		Game.instance.options.delayTimes.countDelayBetweenGlows = 0.05f;
-		Level.countSpeed = 0.1f;
 		Level.interactiveHelpCards.SetActive(false);
 		Game.instance.acceptInputs = true;
 		Level.LoadAtom(1);
@@ -49,8 +55,7 @@ public class AtomChargeTests
 	[Fact]
 	public void ObservationalRunWorksEveryAtomThenGoesOnOnce()
 	{
-		Harness.Start(1, ResearchCondition.Observational);
-		Harness.GoToSection("AtomCharge");
+		Quick(ResearchCondition.Observational);
 		Harness.Run("world 2 3", "down");
 		Harness.Until(() => Count("AL_HelpEnd") == 1);
 		Harness.Run("up");

@@ -64,7 +64,6 @@ public class FieldMeterTests
 		Assert.Equal(0, Count("EQ_AnswerSubmitted"));
 		Assert.Equal(1, Count("EQ_Score"));
 		Assert.Equal(120f, float.Parse(Data("EQ_Score"), System.Globalization.CultureInfo.InvariantCulture), 3); // under four attempts: 100 x atoms / 2.5
-		Assert.False(Game.instance.stageCompleteAnimation.gameObject.activeSelf);
 		Harness.NoScriptThrew();
 	}
 

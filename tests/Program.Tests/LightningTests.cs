@@ -64,10 +64,10 @@ public class LightningTests
 	{
 		LightningLevel level = Enter(ResearchCondition.Observational);
 		int section = Game.instance.currentSection;
-		Harness.Until(() => level.maxSecondsRemaining - level.secondsRemaining > 11.9f);
+		Harness.Until(() => level.maxSecondsRemaining - level.secondsRemaining > 5.9f);
 		float high = level.cloud.position.y;
-		Assert.True(high > 30, high.ToString()); // rising toward 50 until the first drop time, 12 s
-		Harness.Until(() => level.maxSecondsRemaining - level.secondsRemaining > 13);
+		Assert.True(high > 30, high.ToString()); // rising toward 50 until the first drop time, 6 s
+		Harness.Until(() => level.maxSecondsRemaining - level.secondsRemaining > 7);
 		Assert.True(level.cloud.position.y < high - 10, level.cloud.position.y.ToString());
 		Harness.Until(() => Game.instance.currentSection == section + 1, 5000);
 		Assert.Equal(3, Harness.Events().Count(e => e == "LL_CorrectAnswer"));
