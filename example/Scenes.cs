@@ -15,6 +15,7 @@ public static partial class Scenes
 		Condition = condition;
 		Host.RegisterScene(0, "MainMenu", MainMenu);
 		Host.RegisterScene(1, "Lesson", Lesson);
+		Host.RegisterScene(2, "Sandbox", SandboxScene);
 	}
 
 	// ---- shared shapes ----

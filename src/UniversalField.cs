@@ -34,7 +34,8 @@ public class UniversalField : MonoBehaviour {
 		// undoes all three.
 		particleToAdd.universe = this;
 		particleToAdd.transform.parent = this.transform;
-		particles.Add(particleToAdd);
+		if(!particles.Contains(particleToAdd))
+			particles.Add(particleToAdd);
 	}
 	
 	public void RemoveParticle(ChargedParticle particleToRemove)

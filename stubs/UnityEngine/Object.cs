@@ -193,7 +193,6 @@ namespace UnityEngine
 					Host.Call((MonoBehaviour)this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
 		internal override void ResetClone() { awoken = false; started = false; }
 	}
 
@@ -238,8 +237,6 @@ namespace UnityEngine
 		public static void print(object message) { Debug.Log(message); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) Host.StopCoroutine(c); }
 	}
-
-	public enum Space { World, Self }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -310,7 +307,6 @@ namespace UnityEngine
 		}
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
@@ -335,12 +331,6 @@ namespace UnityEngine
 		}
 		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) Rotate(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
-		}
 		public void Translate(Vector3 translation) { position += rotation * translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 	}
 }

@@ -109,18 +109,14 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public bool useGravity = true;
-		public bool isKinematic;
 		Vector3 force, impulse;
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode) { if (mode == ForceMode.Impulse) impulse += f; else force += f; }
 		internal void Integrate(float dt)
 		{
-			if (!isKinematic)
-			{
-				velocity += force / mass * dt + impulse / mass;
-				if (useGravity) velocity += Physics.gravity * dt;
-				transform.position += velocity * dt;
-			}
+			velocity += force / mass * dt + impulse / mass;
+			if (useGravity) velocity += Physics.gravity * dt;
+			transform.position += velocity * dt;
 			force = impulse = Vector3.zero;
 		}
 	}
