@@ -141,7 +141,7 @@ namespace UnityEngine
 			foreach (AnimationState s in states.Where(s => s.playing))
 			{
 				s.time += Time.deltaTime * s.speed;
-				if (s.time >= s.length || s.time <= 0f) { s.playing = false; s.time = Mathf.Clamp(s.time, 0f, s.length); }
+				if (s.speed > 0f ? s.time >= s.length : s.speed < 0f && s.time <= 0f) { s.playing = false; s.time = Mathf.Clamp(s.time, 0f, s.length); }
 			}
 		}
 	}

@@ -70,9 +70,15 @@ public class FlowTests
 		Assert.Equal(2, Game.instance.currentSection);
 		Harness.Run("key UpArrow");
 		Harness.Until(() => Game.instance.levels[0].gameObject.activeSelf && Game.instance.fader.cutoff == 1f);
-		Harness.Run("key R", "key F1");
+		Game.instance.levels[1].conditions = new[] { ResearchCondition.All };
+		Harness.Run("key R", "key F3");
+		Harness.Until(() => Game.instance.levels[Game.instance.posttestSection].gameObject.activeSelf && Game.instance.fader.cutoff == 1f);
+		Harness.Run("key F2");
+		Harness.Until(() => Game.instance.levels[Game.instance.pretestSection].gameObject.activeSelf && Game.instance.fader.cutoff == 1f);
+		Assert.False(Game.instance.levels[Game.instance.posttestSection].gameObject.activeSelf);
+		Harness.Run("key F1");
 		Assert.Contains("LevelReset", Harness.Events());
-		Assert.Contains("ResearcherSkipToLogin", Harness.Events());
+		Assert.Equal(new[] { "ResearcherSkipToPostTest", "ResearcherSkipToPreTest", "ResearcherSkipToLogin" }, Harness.Events().Where(e => e.Contains("SkipTo")));
 
 		Harness.Run("free LeftShift", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus");
 		Assert.Equal((1f, 1f, 1f), (Game.instance.options.FXVolume, Game.instance.options.musicVolume, Camera.main.GetComponent<AudioSource>().volume));
