@@ -24,7 +24,6 @@ namespace UnityEngine
 	[Serializable]
 	public class GUIStyle
 	{
-		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyleState active = new GUIStyleState();
 	}
 

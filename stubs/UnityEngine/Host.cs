@@ -143,9 +143,7 @@ namespace UnityEngine
 
 			if (Time.timeScale > 0f)
 			{
-				Time.inFixed = true;
 				foreach (MonoBehaviour b in Behaviours()) if (Live(b)) Call(b, "FixedUpdate");
-				Time.inFixed = false;
 				Physics.Step(objects.Where(g => g.activeInHierarchy).ToList());
 			}
 

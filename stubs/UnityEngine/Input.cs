@@ -25,7 +25,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return frameTime * timeScale; } }
 		public static float fixedDeltaTime = frameTime;
 		internal static float unscaled;
-		internal static bool inFixed;
 		internal static void Advance() { time += deltaTime; unscaled += frameTime; }
 		internal static void Reset() { time = 0f; unscaled = 0f; timeScale = 1f; }
 	}

@@ -196,8 +196,6 @@ namespace UnityEngine
 		internal override void ResetClone() { awoken = false; started = false; }
 	}
 
-	public sealed class YieldInstruction { }
-
 	public sealed class WaitForSeconds
 	{
 		internal float seconds;

@@ -173,7 +173,7 @@ namespace UnityEngine
 			source.clip = clip;
 			source.volume = volume;
 			source.Play();
-			Object.Destroy(g, clip.length * Mathf.Max(Time.timeScale, 0.01f));
+			Object.Destroy(g, clip.length);
 		}
 
 		void ITicking.Tick()

@@ -164,11 +164,11 @@ namespace DrasaRa.Api {
 			}
 			if( signedIn == null ) {
 				// An answer without a user is no sign-in.
-				Call(failure, data);
+				failure(data);
 			}
 			else {
 				user = signedIn;
-				Call(success, data);
+				success(data);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace DrasaRa.Api {
 				ResponseCallback failure) {
 			yield return request;
 			ResponseData data = ReadResponse(request);
-			Call(data.HasErrors() ? failure : success, data);
+			(data.HasErrors() ? failure : success)(data);
 		}
 
 		/**
@@ -232,15 +232,6 @@ namespace DrasaRa.Api {
 				detail = json[KEY_ERRORS][0][KEY_DETAIL].Value;
 			}
 			return new Status(code, message, detail);
-		}
-
-		/**
-		 * Calls a callback, when there is one.
-		 */
-		protected void Call(ResponseCallback callback, ResponseData data) {
-			if( callback != null ) {
-				callback(data);
-			}
 		}
 
 	}
