@@ -153,15 +153,19 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour, ITicking
 	{
-		public AudioClip clip;
+		AudioClip _clip;
+		bool paused;
 		public bool loop;
 		public float volume = 1f;
 		public float time;
 		public bool isPlaying { get; private set; }
 
-		public void Play() { if (clip != null) isPlaying = true; }
-		public void Stop() { isPlaying = false; time = 0f; }
-		public void Pause() { isPlaying = false; }
+		/// <summary>Another clip stops the source at time 0.</summary>
+		public AudioClip clip { get { return _clip; } set { if (value != _clip) Stop(); _clip = value; } }
+		/// <summary>Starts from 0, or resumes after Pause.</summary>
+		public void Play() { if (!paused) time = 0f; paused = false; isPlaying = clip != null; }
+		public void Stop() { isPlaying = paused = false; time = 0f; }
+		public void Pause() { paused |= isPlaying; isPlaying = false; }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
 		/// <summary>As Unity: a "One shot audio" object plays the clip and is destroyed at its end.</summary>
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)

@@ -159,18 +159,22 @@ public class FlowTests
 		Harness.Run("key PageDown");
 		Assert.Equal("Welcome", Card());
 		Assert.Equal("CardAdvanceFailed", Harness.Events().Last());
-		Harness.Run("hold LeftControl", "key RightArrow", "free LeftControl");
-		Assert.Equal("TryItYourself", Card());
+		// A forced move starts the next narration from 0: PageDown 3 s into it is refused.
+		Harness.Run("wait 2", "hold LeftControl", "key RightArrow", "free LeftControl", "wait 3", "key PageDown");
+		Assert.Equal(("TryItYourself", "CardAdvanceFailed"), (Card(), Harness.Events().Last()));
 		Harness.Run("key Space");
 		Assert.Equal("CardAudioPause", Harness.Events().Last());
 		Harness.Run("wait 3");
 		Assert.Equal("TryItYourself", Card());
-		Harness.Run("key Space", "wait 5.1", "world 3 -4", "click");
+		// Resumed where it paused, the clip's last 2 s end it.
+		Harness.Run("key Space", "wait 2.1", "world 3 -4", "click");
 		Assert.Equal("LetsBegin", Card());
-		Harness.Run("key PageUp");
+		Harness.Run("key PageUp", "wait 3");
 		Assert.Equal("TryItYourself", Card());
 		Harness.Run("key F5");
 		Assert.Equal("CardDisplayed", Harness.Events().Last());
+		Harness.Run("wait 3", "key PageDown");
+		Assert.Equal(("TryItYourself", "CardAdvanceFailed"), (Card(), Harness.Events().Last()));
 		Harness.Run("key PageUp", "key PageUp");
 		Harness.Until(() => Game.instance.levels[Scenes.Section("TextCards") - 1].gameObject.activeSelf);
 
