@@ -223,6 +223,7 @@ public class FullScreenQuestionTextbox : Level {
 						SaveQuestion(i);
 					}
 				}
+				if (!show) break;
 
 				//Check if answer has been successfully saved
 				if (questionPages[currentPage].questionData[i].isSaved) {

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (headless): immediate-mode GUI. OnGUI runs once a frame with one
-// event; a button is pressed when button 0 is released inside it this frame. Nothing is drawn.
+// Stand-in for the Unity engine (headless): immediate-mode GUI. OnGUI runs a Layout pass, then one
+// for the frame's input event; controls take input only in that second pass, and a button is pressed
+// when button 0 is released inside it this frame. Nothing is drawn.
 using System;
 
 namespace UnityEngine
@@ -32,11 +33,13 @@ namespace UnityEngine
 		public static bool changed;
 		static string nextName, focused;
 		static int anonymous;
+		static bool inputPass;
 
-		internal static void BeginFrame()
+		internal static void BeginFrame(bool layout)
 		{
-			Event e = new Event { type = EventType.Repaint };
-			foreach (KeyCode k in Input.KeysDown()) { e.type = EventType.KeyDown; e.keyCode = k; break; }
+			inputPass = !layout;
+			Event e = new Event { type = layout ? EventType.Layout : Input.GetMouseButtonUp(0) ? EventType.MouseUp : EventType.Repaint };
+			if (inputPass) foreach (KeyCode k in Input.KeysDown()) { e.type = EventType.KeyDown; e.keyCode = k; break; }
 			e.control = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
 			e.mousePosition = Mouse();
 			Event.current = e;
@@ -44,7 +47,7 @@ namespace UnityEngine
 		}
 		internal static void Reset() { focused = nextName = null; changed = false; }
 		static Vector2 Mouse() { return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y); }
-		static bool Released(Rect r) { return Input.GetMouseButtonUp(0) && r.Contains(Mouse()); }
+		static bool Released(Rect r) { return inputPass && Input.GetMouseButtonUp(0) && r.Contains(Mouse()); }
 		static string Name() { string n = nextName ?? ("#" + anonymous++); nextName = null; return n; }
 
 		public static void Label(Rect position, string text) { }
@@ -59,6 +62,7 @@ namespace UnityEngine
 		public static string TextArea(Rect position, string text, GUIStyle style)
 		{
 			string n = Name();
+			if (!inputPass) return text;
 			if (Input.GetMouseButtonDown(0) && position.Contains(Mouse())) focused = n;
 			if (focused != n || Input.inputString.Length == 0) return text;
 			string result = text ?? "";

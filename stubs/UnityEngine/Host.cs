@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (headless, no rendering): the player loop, and the few calls a host
 // makes that Unity itself lacks (scene builders, prefabs, resources, fed input, frames, a text view
 // of the screen). One frame: time, pending Starts, FixedUpdate and the physics step, mouse events,
-// Update, coroutines, animation and sound time, OnGUI, end-of-frame destroys and a pending scene load.
+// Update, coroutines, animation and sound time, OnGUI (a Layout pass, then the input's), end-of-frame
+// destroys and a pending scene load.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -157,8 +158,11 @@ namespace UnityEngine
 			foreach (GameObject g in objects.ToArray())
 				if (g.activeInHierarchy) foreach (Component c in g.components.ToArray()) if (c is ITicking) ((ITicking)c).Tick();
 
-			GUI.BeginFrame();
-			foreach (MonoBehaviour b in Behaviours()) if (Live(b)) { GUI.changed = false; Call(b, "OnGUI"); }
+			for (int pass = 0; pass < 2; pass++)
+			{
+				GUI.BeginFrame(pass == 0);
+				foreach (MonoBehaviour b in Behaviours()) if (Live(b)) { GUI.changed = false; Call(b, "OnGUI"); }
+			}
 
 			foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
 				if (d.Value <= Time.time) { toDestroy.Remove(d); DestroyNow(d.Key); }

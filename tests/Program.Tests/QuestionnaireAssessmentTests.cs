@@ -63,7 +63,8 @@ public class QuestionnaireAssessmentTests
 		FullScreenQuestionTextbox quiz = Quiz("Pretest");
 		Harness.Run("key PageDown", SaveText, "click");
 		Assert.Equal(0, quiz.currentPage);
-		Harness.Run("type q", "key PageDown", Row1, "key PageDown", "mouse 672 294", "click");
+		// A PageDown on the frame after the save click that opens the choice page finds nothing picked.
+		Harness.Run("type q", "click", "key PageDown", Row1, "key PageDown", "mouse 672 294", "click");
 		Assert.Equal(1, quiz.currentPage);
 		Harness.Run(Row1, "click", "key PageDown");
 		Assert.Equal(new[] { "S:Pretest|P:0|Q:0|A:q", "S:Pretest|P:1|Q:0|A:1" }, Logged("QuestionEntered"));
@@ -85,7 +86,7 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
-	public void PagesOutsideTheConditionAreSkippedAndThePastLastPageIsQuiet()
+	public void PagesOutsideTheConditionAreSkippedAndTheLastPageSavedByItsButtonGoesOn()
 	{
 		foreach (ResearchCondition condition in new[] { ResearchCondition.Interactive, ResearchCondition.Observational })
 		{
@@ -94,7 +95,8 @@ public class QuestionnaireAssessmentTests
 			Harness.Run("type a", "key PageDown", Row1, "click", "key PageDown");
 			Assert.Equal(interactive ? 3 : 2, quiz.currentPage);
 			if (!interactive) Harness.Run("type watched", "key PageDown");
-			Harness.Run("type b", "key PageDown", SecondRow1, "click", "key PageDown", "key PageDown");
+			// The last page's save button, then a PageDown past the last page.
+			Harness.Run("type b", "key PageDown", SecondRow1, "click", "mouse 877 294", "click", "key PageDown");
 			Assert.False(quiz.show);
 			Harness.Until(() => Game.instance.levels[Scenes.Section("TextCards")].gameObject.activeSelf);
 			Assert.Equal(interactive ? 4 : 5, Logged("QuestionEntered").Length);
