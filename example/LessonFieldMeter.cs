@@ -15,7 +15,8 @@ public static partial class Scenes
 	static Level FieldMeter(Transform root)
 	{
 		ExploreQNetLevel level = Obj("FieldMeter", root).AddComponent<ExploreQNetLevel>();
-		level.conditions = new[] { ResearchCondition.All };
+		// The conditions its Reset runs a flow for.
+		level.conditions = new[] { ResearchCondition.Interactive, ResearchCondition.Observational, ResearchCondition.Gamified };
 		Transform t = level.transform;
 		level.ServerConnector = Host.Find("ServerConnector");
 

@@ -38,7 +38,8 @@ public static partial class Scenes
 	static Level TwoParticles(Transform root)
 	{
 		ET_ExploreTwoParticles level = Obj("TwoParticles", root).AddComponent<ET_ExploreTwoParticles>();
-		level.conditions = new[] { ResearchCondition.All };
+		// The conditions its Reset runs a flow for; Treatment's skip from Reset is refused mid-load.
+		level.conditions = new[] { ResearchCondition.Interactive, ResearchCondition.Observational, ResearchCondition.Gamified };
 		Transform t = level.transform;
 
 		level.universe = Obj("Universe", t).AddComponent<ET_Universe>();

@@ -216,7 +216,6 @@ public static partial class Scenes
 		slider.minValue = 1;
 		slider.maxValue = 2;
 		slider.wholeNumbers = true;
-		slider.value = 1;
 
 		UI_SectionIndicator indicator = Obj("SectionIndicator", c).AddComponent<UI_SectionIndicator>();
 		indicator.mySlider = slider;
@@ -234,12 +233,13 @@ public static partial class Scenes
 			selector.MySlider = slider.gameObject;
 		}
 		slider.onValueChanged.AddListener(v => indicator.UpdateTextFromSlider());
+		slider.value = 1;
 		MenuPrompt(c);
 		canvas.SetActive(false);
 	}
 
 	/// <summary>The prompt that asks whether to leave for the main menu, with its two toggles.</summary>
-	static void MenuPrompt(Transform parent)
+	static UI_MainMenuExit MenuPrompt(Transform parent)
 	{
 		UI_MainMenuExit exit = Obj("MainMenuExit", parent).AddComponent<UI_MainMenuExit>();
 		exit.gameObject.AddComponent<ReturnToMainMenu>();
@@ -248,6 +248,7 @@ public static partial class Scenes
 		exit.MenuToggleObjectText.AddComponent<Text>().text = "Return to the main menu?";
 		exit.MenuToggleObject.SetActive(false);
 		exit.MenuToggleObjectText.SetActive(false);
+		return exit;
 	}
 
 	// ---- scene 1: the lesson ----
@@ -277,7 +278,13 @@ public static partial class Scenes
 		game.pretestSection = levels.FindIndex(l => l.name == "Pretest");
 		game.posttestSection = levels.FindIndex(l => l.name == "Posttest");
 		foreach (Level l in levels) l.gameObject.SetActive(false);
-		MenuPrompt(Obj("Canvas", null).transform);
+		// The levels' main-menu toggles show and hide the prompt; the field meter's has one object only.
+		UI_MainMenuExit exit = MenuPrompt(Obj("Canvas", null).transform);
+		AL_AtomLevel atom = (AL_AtomLevel)levels.Find(l => l is AL_AtomLevel);
+		ET_ExploreTwoParticles two = (ET_ExploreTwoParticles)levels.Find(l => l is ET_ExploreTwoParticles);
+		atom.MainMenuToggle = two.MainMenuToggle = exit.MenuToggleObject;
+		atom.MainMenuToggleText = two.MainMenuToggleText = exit.MenuToggleObjectText;
+		((ExploreQNetLevel)levels.Find(l => l is ExploreQNetLevel)).MainMenuToggle = exit.MenuToggleObjectText;
 	}
 
 	static Level Intro(Transform root)

@@ -39,6 +39,7 @@ public class FlowTests
 	{
 		Harness.Start(0);
 		MenuShown();
+		Assert.Equal(("1", "Lesson"), (Host.Find("SectionValue").GetComponent<Text>().text, Host.Find("SectionLabel").GetComponent<Text>().text));
 		Harness.Run("send Section2Button UpdateSlider");
 		Assert.Equal(("2", "Sandbox"), (Host.Find("SectionValue").GetComponent<Text>().text, Host.Find("SectionLabel").GetComponent<Text>().text));
 		Assert.Equal((Color.white, Color.yellow), (Host.Find("Section1").GetComponent<Image>().color, Host.Find("Section2").GetComponent<Image>().color));
@@ -54,6 +55,13 @@ public class FlowTests
 		Assert.True(Host.Find("MenuPrompt").activeSelf && Host.Find("MenuPromptText").activeSelf);
 		Harness.Run("send MainMenuExit GoBackToGame");
 		Assert.False(Host.Find("MenuPrompt").activeSelf);
+		foreach (string level in new[] { "AtomCharge", "TwoParticles", "FieldMeter" })
+		{
+			Harness.Run("send " + level + " GoToMainMenu");
+			Assert.True(Host.Find("MenuPromptText").activeSelf);
+			Harness.Run("send " + level + " GoToMainMenu");
+			Assert.False(Host.Find("MenuPrompt").activeSelf || Host.Find("MenuPromptText").activeSelf);
+		}
 		Harness.Run("send MainMenuExit GoToMainMenu");
 		Assert.Equal(0, Application.loadedLevel);
 		Harness.NoScriptThrew();
@@ -90,6 +98,24 @@ public class FlowTests
 		Assert.NotSame(old, Game.instance);
 		Harness.Run("key Escape");
 		Assert.True(Host.QuitRequested);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
+	public void TheTextConditionsWalkSkipsTheSectionsWithNoFlowForIt()
+	{
+		Harness.Start(1, ResearchCondition.Text);
+		Harness.GoToSection("Intro");
+		Game game = Game.instance;
+		System.Collections.Generic.List<int> walk = new System.Collections.Generic.List<int> { 0 };
+		Harness.Run("hold LeftShift");
+		while (walk.Count < 8)
+		{
+			Harness.Run("key DownArrow");
+			Harness.Until(() => game.levels[game.currentSection].gameObject.activeSelf && game.fader.cutoff == 1f);
+			walk.Add(game.currentSection);
+		}
+		Assert.Equal(new[] { 0, 1, 2, 3, 9, 10, 12, 13 }, walk);
 		Harness.NoScriptThrew();
 	}
 
