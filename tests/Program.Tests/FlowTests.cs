@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -107,7 +108,7 @@ public class FlowTests
 		Harness.Start(1, ResearchCondition.Text);
 		Harness.GoToSection("Intro");
 		Game game = Game.instance;
-		System.Collections.Generic.List<int> walk = new System.Collections.Generic.List<int> { 0 };
+		List<int> walk = new List<int> { 0 };
 		Harness.Run("hold LeftShift");
 		while (walk.Count < 8)
 		{
