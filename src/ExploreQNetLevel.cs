@@ -156,6 +156,9 @@ public class ExploreQNetLevel : Level {
 
 		// pin it to a nearby whole number
 		E = Mathf.Floor(E/inputGranularity)*	inputGranularity;
+		// beyond the ring of one step the field floors to zero, which lies nowhere: use that ring
+		if(E == 0)
+			E = inputGranularity;
 
 		// use the whole number to set a distance away from atom center
 		float distance = Mathf.Sqrt((Game.instance.kMod * atom.charge) / E);
@@ -408,11 +411,11 @@ public class ExploreQNetLevel : Level {
 			else
 				WELVEVELData.instance.Log(Game.instance.userID, "EQ_Score", (100 * (atoms.Length/(float)_attempts)).ToString());
 			WELVEVELData.instance.Log(Game.instance.userID, "EQ_LevelComplete", "Session completed.");
-		}
 		
-		// ship game data to the server at this point.
-		ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
-		ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
+			// ship game data to the server at this point.
+			ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
+			ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
+		}
 
 		Game.instance.acceptInputs = false;
 		// do the breakup touchy feely with views and stuff

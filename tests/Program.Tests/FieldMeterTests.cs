@@ -88,6 +88,9 @@ public class FieldMeterTests
 				Assert.True(Vector3.Distance((snapped - home).normalized, (pointer - home).normalized) < 1e-4f);
 			}
 		}
+		// q = +2 (kq = 3): farther than the 0.1 ring, 2 x sqrt(30) off, the field floors to zero; the meter stays on the ring
+		level.atom.electronCount = 1;
+		Assert.Equal(2 * Mathf.Sqrt(30), Vector3.Distance(home, level.SnapToE(new Vector3(9, 4.5f, 0), 0.1f)), 3);
 		Harness.NoScriptThrew();
 	}
 
