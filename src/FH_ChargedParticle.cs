@@ -55,7 +55,7 @@ public class FH_ChargedParticle : MonoBehaviour {
         startPosition = transform.position;
 
         if (universe == null) {
-            FH_Universe container = (transform.parent).gameObject.GetComponent<FH_Universe>();
+            FH_Universe container = transform.parent == null ? null : transform.parent.gameObject.GetComponent<FH_Universe>();
             if (container != null) {
                 universe = container;
                 container.AddParticle(this);
@@ -127,7 +127,7 @@ public class FH_ChargedParticle : MonoBehaviour {
             } else {
                 storedVelocity = velocity;
                 velocity += forceVector / GetComponent<Rigidbody>().mass * Time.deltaTime;
-                if (minDist < this.transform.localScale.x)
+                if (minDist < this.transform.localScale.x * this.transform.localScale.x)
                     velocity = Vector3.zero;
                 position += (velocity * Time.deltaTime);
             }
@@ -239,9 +239,7 @@ public class FH_ChargedParticle : MonoBehaviour {
     void OnCollisionStay(Collision collision) {
 
         if (mergeOnCollision) {
-            // Looks up ChargedParticle, not FH_ChargedParticle, so merging only happens against
-            // that other type.
-            ChargedParticle otherP = collision.gameObject.GetComponent("ChargedParticle") as ChargedParticle;
+            FH_ChargedParticle otherP = collision.gameObject.GetComponent("FH_ChargedParticle") as FH_ChargedParticle;
             if (otherP == null) {
                 return;
             }

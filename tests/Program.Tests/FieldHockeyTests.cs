@@ -78,6 +78,24 @@ public class FieldHockeyTests
 	}
 
 	[Fact]
+	public void TheMiteStopsADiameterFromAnOppositeChargeAndAMergingChargeJoinsIt()
+	{
+		Hockey();
+		FH_ChargedParticle mite = Board.mite, minus = Charge(1);
+		mite.transform.localScale = new Vector3(0.5f, 0.5f, 1);
+		minus.transform.position = mite.position + new Vector3(0.7f, 0, 0);
+		minus.isActive = true;
+		Board.universe.isFrozen = false;
+		Harness.Run("frames 50");
+		Assert.InRange(Vector3.Distance(mite.position, minus.position), 0.4f, 0.5f);
+		minus.mergeOnCollision = true;
+		Harness.Run("frames 2");
+		Assert.True(minus == null);
+		Assert.Equal(-2, mite.charge);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void DropsInTheTopAndBottomBandsReturnTheChargeInactive()
 	{
 		Hockey();
