@@ -52,8 +52,7 @@ public class ChargedParticle : MonoBehaviour {
         startPosition = transform.position;
 
         if (universe == null) {
-            // Needs a parent; a root object without a universe throws here.
-            UniversalField container = (transform.parent).gameObject.GetComponent<UniversalField>();
+            UniversalField container = transform.parent == null ? null : transform.parent.gameObject.GetComponent<UniversalField>();
             if (container != null) {
                 universe = container;
                 container.AddParticle(this);
@@ -111,9 +110,9 @@ public class ChargedParticle : MonoBehaviour {
                 GetComponent<Rigidbody>().velocity = Game.instance.timeMod * GetComponent<Rigidbody>().velocity;
             } else {
                 velocity += forceVector / GetComponent<Rigidbody>().mass * Time.deltaTime;
-                // minDist is a squared distance compared with a plain scale; touching an opposite
-                // charge stops the manual motion.
-                if (minDist < this.transform.localScale.x)
+                // minDist is a squared distance, so it is compared with the squared scale; touching
+                // an opposite charge stops the manual motion.
+                if (minDist < this.transform.localScale.x * this.transform.localScale.x)
                     velocity = Vector3.zero;
                 position += (velocity * Time.deltaTime);
             }

@@ -40,8 +40,8 @@ public class FieldViewer : MonoBehaviour
                     // Cells are 1 + spacing units apart. With spacing 10, column 3 sits at x = 33.
                     xPos = j + j * spacing;
                     yPos = i + i * spacing;
-                    v.transform.localPosition = new Vector3(xPos, yPos, 0);
                     v.transform.parent = this.transform;
+                    v.transform.localPosition = new Vector3(xPos, yPos, 0);
 
                     vectors.Add(v);
                 }
