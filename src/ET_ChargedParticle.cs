@@ -112,9 +112,9 @@ public class ET_ChargedParticle : MonoBehaviour {
 			}
 			Vector3 forceOnThis = numerator * seperationDir;
 			if (distance <= _DeadDistance) {
-				sumForce = Vector3.zero;
+				continue;
 			} else if (distance >= _FarDeadDistance) {
-				sumForce = Vector3.zero;
+				continue;
 			} else {
 				sumForce += forceOnThis;
 			}

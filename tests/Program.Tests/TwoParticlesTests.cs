@@ -88,6 +88,11 @@ public class TwoParticlesTests
 		b.negativeCharges = 0;
 		b.positiveCharges = 2;
 		Assert.True(Vector3.Distance(a.ForceOnParticle(), new Vector3(-0.75f, 0, 0)) < 1e-5f);
+		ET_ChargedParticle far = new GameObject("Far").AddComponent<ET_ChargedParticle>();
+		far.positiveCharges = 1;
+		far.transform.position = new Vector3(20, 0, 0);
+		u.AddParticle(far); // beyond the far dead distance: adds nothing and drops nothing
+		Assert.True(Vector3.Distance(a.ForceOnParticle(), new Vector3(-0.75f, 0, 0)) < 1e-5f);
 		a._DeadDistance = 2f;
 		Assert.Equal(Vector3.zero, a.ForceOnParticle());
 		a._DeadDistance = 1f;
