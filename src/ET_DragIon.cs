@@ -87,16 +87,16 @@ public class ET_DragIon : MonoBehaviour
     IEnumerator returnToStart()
     {
         isDrag = false;
-        StopAllCoroutines();
+        StopCoroutine("moveToMouse");
         Debug.Log("RETURNTOSTART() CALLED");
-        // Moves returnSpeed units toward the start each frame, then snaps exactly once within
+        // Moves up to returnSpeed units toward the start each frame, then snaps exactly once within
         // sqrt(0.1), about 0.32 units.
         while ((this.transform.position - startPosition).sqrMagnitude > 0.1f)
         {
             Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
-            Vector3 moveDelta = (startPosition + offset - flatPosition).normalized;
+            Vector3 moveDelta = Vector3.MoveTowards(flatPosition, startPosition, returnSpeed) - flatPosition;
 
-            cc.Move(moveDelta * returnSpeed);
+            cc.Move(moveDelta);
             yield return null;
         }
         this.transform.position = startPosition;

@@ -78,16 +78,14 @@ public class FH_DragIon : MonoBehaviour {
 
     IEnumerator returnToStart() {
         isDrag = false;
-        // Also stops this coroutine if it was started by name, but the coroutine itself keeps
-        // running.
-        StopAllCoroutines();
+        StopCoroutine("moveToMouse");
         transform.position = new Vector3(transform.position.x, transform.position.y, startZ);
         // Ends within about 0.32 units of the start, then snaps there.
         while ((transform.position - startPosition).sqrMagnitude > 0.1f) {
             Vector3 flatPosition = new Vector3(transform.position.x, transform.position.y, startZ);
-            Vector3 moveDelta = (startPosition + offset - flatPosition).normalized;
-            // Moves a fixed returnSpeed distance per frame along the direction toward the start.
-            cc.Move(moveDelta * returnSpeed);
+            Vector3 moveDelta = Vector3.MoveTowards(flatPosition, startPosition, returnSpeed) - flatPosition;
+            // Moves at most returnSpeed per frame toward the start.
+            cc.Move(moveDelta);
             yield return null;
         }
         transform.position = startPosition;

@@ -95,6 +95,19 @@ public class FieldHockeyTests
 	}
 
 	[Fact]
+	public void AChargeDraggedOutOfTheFrameGoesBackToItsStart()
+	{
+		Hockey();
+		FH_DragIon ion = Board.dragableParticles[0];
+		Vector3 start = ion.startPosition;
+		// Four whole 0.8 steps and 0.4 more left of the start: a fixed 0.8 step would swing about it.
+		Harness.Run("world -3.5 -4", "click", "world -7.1 -4");
+		Harness.Until(() => ion.transform.position == start, 100);
+		Assert.False(ion.isDrag);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void DeactivatingPutsOnlyTheMiteBackAndResetPutsEverythingBack()
 	{
 		Hockey();

@@ -102,6 +102,20 @@ public class TwoParticlesTests
 	}
 
 	[Fact]
+	public void AnIonThatHitsAButtonGoesBackToItsStart()
+	{
+		Harness.Start(1);
+		Harness.GoToSection("TwoParticles");
+		ET_ExploreTwoParticles l = Level();
+		ET_DragIon ion = Ion(l.atom1).GetComponent<ET_DragIon>();
+		Vector3 start = ion.startPosition, button = l.activateButton.transform.position;
+		// Whole 0.8 steps and 0.4 more from the start: a fixed 0.8 step would swing about the start.
+		ion.transform.position = start + (button - start).normalized * (0.8f * Mathf.Floor(Vector3.Distance(button, start) / 0.8f) + 0.4f);
+		Harness.Until(() => ion.transform.position == start, 100);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void UpdateEquationTakesROnTheScreenPlaneAndEFromCoulomb()
 	{
 		ET_ExploreTwoParticles l = Lesson();
