@@ -32,8 +32,8 @@ public class VectorArrow : MonoBehaviour {
 	            transform.localScale = new Vector3(arrowWidth, len, arrowWidth);
 
 	            // The head is a child of the scaled shaft, so its Y scale is divided by len to
-	            // keep its drawn height steady; a zero vector gives a zero len here.
-	            arrowhead.transform.localScale = new Vector3(headWidth, 1 / len * 0.5f * headWidth, headWidth);
+	            // keep its drawn height steady; a zero vector (zero len) keeps the undivided scale.
+	            arrowhead.transform.localScale = new Vector3(headWidth, (len > 0 ? 1 / len : 1) * 0.5f * headWidth, headWidth);
 
 	            arrowSphere.transform.localScale = 0.2f * arrowhead.transform.localScale;
 			}
