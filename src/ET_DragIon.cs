@@ -89,7 +89,7 @@ public class ET_DragIon : MonoBehaviour
         isDrag = false;
         StopCoroutine("moveToMouse");
         Debug.Log("RETURNTOSTART() CALLED");
-        // Moves up to returnSpeed units toward the start each frame, then snaps exactly once within
+        // Moves at most returnSpeed toward the start each frame, then snaps exactly once within
         // sqrt(0.1), about 0.32 units.
         while ((this.transform.position - startPosition).sqrMagnitude > 0.1f)
         {
