@@ -88,11 +88,30 @@ public class TwoParticlesTests
 		b.negativeCharges = 0;
 		b.positiveCharges = 2;
 		Assert.True(Vector3.Distance(a.ForceOnParticle(), new Vector3(-0.75f, 0, 0)) < 1e-5f);
+		ET_ChargedParticle far = new GameObject("Far").AddComponent<ET_ChargedParticle>();
+		far.positiveCharges = 1;
+		far.transform.position = new Vector3(20, 0, 0);
+		u.AddParticle(far); // beyond the far dead distance: adds nothing and drops nothing
+		Assert.True(Vector3.Distance(a.ForceOnParticle(), new Vector3(-0.75f, 0, 0)) < 1e-5f);
 		a._DeadDistance = 2f;
 		Assert.Equal(Vector3.zero, a.ForceOnParticle());
 		a._DeadDistance = 1f;
 		a._FarDeadDistance = 2f;
 		Assert.Equal(Vector3.zero, a.ForceOnParticle());
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
+	public void AnIonThatHitsAButtonGoesBackToItsStart()
+	{
+		Harness.Start(1);
+		Harness.GoToSection("TwoParticles");
+		ET_ExploreTwoParticles l = Level();
+		ET_DragIon ion = Ion(l.atom1).GetComponent<ET_DragIon>();
+		Vector3 start = ion.startPosition, button = l.activateButton.transform.position;
+		// Whole 0.8 steps and 0.4 more from the start: a fixed 0.8 step would swing about the start.
+		ion.transform.position = start + (button - start).normalized * (0.8f * Mathf.Floor(Vector3.Distance(button, start) / 0.8f) + 0.4f);
+		Harness.Until(() => ion.transform.position == start, 100);
 		Harness.NoScriptThrew();
 	}
 
