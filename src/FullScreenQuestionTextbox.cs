@@ -169,6 +169,7 @@ public class FullScreenQuestionTextbox : Level {
 			}
 			//Clamp the current page
 			currentPage = Mathf.Clamp(currentPage, 0, questionPages.Length - 1);
+			int page = currentPage;
 
 			for (i = 0; i < questionPages[currentPage].questionData.Length; i++) {
 				
@@ -182,6 +183,7 @@ public class FullScreenQuestionTextbox : Level {
 
 				GUI.Label(new Rect(xPosition, yPosition, questionWidth, rowHeight), questionPages[currentPage].questionData[i].questionImage, questionStyle);
 				yPosition += rowHeight + spacing;
+				GUI.changed = false;
 				
 				if (questionPages[currentPage].questionData[i].choices.Length == 0) {
 
@@ -213,8 +215,6 @@ public class FullScreenQuestionTextbox : Level {
 					
 					questionPages[currentPage].questionData[i].userAnswer = GUI.SelectionGrid(new Rect(xPosition, yPosition, questionPages[currentPage].questionData[i].choices[0].width, textHeight), ans, questionPages[currentPage].questionData[i].choices, 1, MCStyle).ToString();
 
-					// GUI.changed is cumulative in this OnGUI, so an earlier change can also clear
-					// this flag.
 					if (GUI.changed) {
 						questionPages[currentPage].questionData[i].isSaved = false;
 					}
@@ -223,7 +223,7 @@ public class FullScreenQuestionTextbox : Level {
 						SaveQuestion(i);
 					}
 				}
-				if (!show) break;
+				if (currentPage != page) break;
 
 				//Check if answer has been successfully saved
 				if (questionPages[currentPage].questionData[i].isSaved) {

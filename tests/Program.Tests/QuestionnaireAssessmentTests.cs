@@ -86,6 +86,16 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
+	public void TheRightColumnsSaveButtonOpensAShorterPage()
+	{
+		FullScreenQuestionTextbox quiz = Quiz("Posttest");
+		// The left column's save button, then the right column's choice and save button.
+		Harness.Run("type x", "mouse 467 234", "click", SecondRow1, "click", "mouse 877 294", "click");
+		Assert.Equal(1, quiz.currentPage);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void PagesOutsideTheConditionAreSkippedAndTheLastPageSavedByItsButtonGoesOn()
 	{
 		foreach (ResearchCondition condition in new[] { ResearchCondition.Interactive, ResearchCondition.Observational })
