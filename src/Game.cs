@@ -191,13 +191,15 @@ public class Game : MonoBehaviour {
 
     /// <summary>
     /// Logs in through the Sandbox on ServerConnector, waits a fixed four seconds, then copies the
-    /// token, username and display name. sessionIDSet is raised only after all three are copied.
+    /// token, username and display name when the sign-in succeeded. sessionIDSet is raised only
+    /// after all three are copied. It runs on the Sandbox, so GarbageCollection does not stop it.
     /// </summary>
     public IEnumerator SetToken()
     {
         yield return ServerConnector.GetComponent<Sandbox>().Login();
         Debug.Log("Arbitrary 4 second yield");
         yield return (new WaitForSeconds(4));
+        if (ServerConnector.GetComponent<Sandbox>().WebSessionObject.GetComponent<WebSession>().GetUser() == null) yield break;
         Debug.Log("Setting Authentication Information");
         WELVEVELData.instance.sessionID = ServerConnector.GetComponent<Sandbox>().ProvideToken(); ;
         userID = ServerConnector.GetComponent<Sandbox>().ProvideUsername();
@@ -320,7 +322,7 @@ public class Game : MonoBehaviour {
         // already run before the first section loads.
         if(firstUpdate) {
             StartCoroutine("LoadSection", currentSection);
-            StartCoroutine("SetToken");
+            ServerConnector.GetComponent<Sandbox>().StartCoroutine(SetToken());
             firstUpdate = false;
         }
 

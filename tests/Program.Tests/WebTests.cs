@@ -63,6 +63,9 @@ public class WebTests
 			Served(() => Session().GetUser() != null);
 			Assert.Equal(("USERNAME_PLACEHOLDER", "Placeholder Learner", 32), (Session().GetUser().GetUsername(), Session().GetUser().GetDisplayName(), Session().GetUser().GetToken().Length));
 			Assert.Contains(Host.Logs, l => l.Contains("status code: 200") && l.Contains("display name: Placeholder Learner") && l.Contains("url: http://dev.studio.example/api/users/authenticate"));
+			// The first section's load does not stop the copy of the sign-in four seconds later.
+			Harness.Run("wait 5");
+			Assert.Equal(("USERNAME_PLACEHOLDER", "Placeholder Learner", Session().GetUser().GetToken()), (Game.instance.userID, Game.instance.displayName, WELVEVELData.instance.sessionID));
 		}
 		string users = Path.GetTempFileName();
 		using (new ApiServer(users))
@@ -70,7 +73,9 @@ public class WebTests
 			Harness.Start(1);
 			Served(() => Host.Logs.Contains("There was a problem authenticating the User."));
 			Assert.Contains(Host.Logs, l => l.Contains("401 Unauthorized"));
+			Harness.Run("wait 5");
 			Assert.Null(Session().GetUser());
+			Assert.Equal("test", Game.instance.userID);
 		}
 		File.Delete(users);
 		Harness.NoScriptThrew();
