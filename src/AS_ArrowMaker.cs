@@ -126,10 +126,11 @@ public class AS_ArrowMaker : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Destroys every drawn arrow in the container and restarts the count.
+	/// Destroys every drawn arrow in the container, forgets the copy group and restarts the count.
 	/// </summary>
 	public void Reset()  {
 		arrowCounter = 0;
+		arrowCopyParent = null;
 		foreach(Transform child in tempContainer.transform) {
 			Destroy(child.gameObject);
 		}

@@ -58,6 +58,18 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
+	public void AnArrowOfAQuestionWithoutAGroupIsNotCopiedIntoAnEarlierQuestionsGroup()
+	{
+		AssessmentLevelManager manager = Assessment();
+		manager.levels[2].drawArrows = true;
+		Harness.Run(Submit, "click", "wait 0.5", "click");
+		Harness.Run("world 0 0", "down", "world 2 1", "up");
+		Assert.Single(Logged("AS_CreateArrow"));
+		Assert.Equal(0, manager.levels[1].arrowParent.transform.childCount);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void EmptyAnswersAreRefusedForTextAndChoice()
 	{
 		FullScreenQuestionTextbox quiz = Quiz("Pretest");
