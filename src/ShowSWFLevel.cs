@@ -35,6 +35,8 @@ public class ShowSWFLevel : Level {
 	}
 	
 	private void Update () {
+		// Space on a stopped movie is left to the any-key branch, which starts it.
+		bool stopped = !movTexture.isPlaying && !isPaused;
 		// Keys pressed with Control held do not start or advance the movie.
 		if(Input.GetKey (KeyCode.LeftControl) || Input.GetKey (KeyCode.RightControl))
 		{
@@ -59,7 +61,7 @@ public class ShowSWFLevel : Level {
 		if(Input.GetKeyDown(KeyCode.F5)) { StopCoroutine("PlayMovie");
 			StartCoroutine("PlayMovie");
 		}
-		else if(Input.GetKeyDown(KeyCode.Space)) {
+		else if(Input.GetKeyDown(KeyCode.Space) && !stopped) {
 			if(isPaused)
 				Resume();
 			else
@@ -107,8 +109,7 @@ public class ShowSWFLevel : Level {
 			if(movieAS != null) { 
 				movieAS.Stop ();
 				Debug.Log ("PLAY AUDIO NOW");
-				// Sound plays as a separate one-shot, so Pause and Stop on movieAS do not stop it.
-				AudioSource.PlayClipAtPoint(movieAS.clip, Vector3.zero);
+				movieAS.Play ();
 			}
 			else Debug.LogError("ERROR: no movie sound");
 			

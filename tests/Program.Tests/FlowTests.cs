@@ -216,18 +216,29 @@ public class FlowTests
 		Harness.NoScriptThrew();
 	}
 
+	/// <summary>The sources playing the movie's sound: its own and a one-shot.</summary>
+	static int MovieSounds(ShowSWFLevel movie)
+	{
+		GameObject oneShot = Host.Find("One shot audio");
+		return new[] { movie.GetComponent<AudioSource>(), oneShot == null ? null : oneShot.GetComponent<AudioSource>() }.Count(s => s != null && s.isPlaying);
+	}
+
 	[Fact]
 	public void MoviePlaysOnAKeyPausesOnSpaceAndGoesOnAfterItsEnd()
 	{
 		Harness.Start(1);
 		Harness.GoToSection("Movie");
 		ShowSWFLevel movie = (ShowSWFLevel)Game.instance.levels[Scenes.Section("Movie")];
-		Harness.Run("key A");
+		Harness.Run("key Space");
 		Assert.True(movie.movTexture.isPlaying);
-		Harness.Run("key Space", "wait 4");
+		Assert.Equal(1, MovieSounds(movie));
+		Harness.Run("key Space");
+		Assert.Equal(0, MovieSounds(movie));
+		Harness.Run("wait 4");
 		Assert.Equal(new[] { "MovieStart", "PauseMovie" }, Harness.Events().Skip(Harness.Events().Length - 2));
 		Harness.Run("key Space", "wait 1");
 		Assert.True(movie.movTexture.isPlaying);
+		Assert.Equal(1, MovieSounds(movie));
 		Harness.Until(() => Harness.Events().Last() == "MovieEnd");
 		int section = Game.instance.currentSection;
 		Harness.Run("key A");
