@@ -65,6 +65,7 @@ public class LineDraw : MonoBehaviour {
 			//creates a dot for the "mouse"
 			Vector3 pos = Input.mousePosition + (new Vector3 (0, 0, 10));
 			Vector3 screenPos = thisCamera.ScreenToWorldPoint (pos);
+				Destroy (mouseDot);
 				mouseDot = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 				mouseDot.transform.position = screenPos;
 				mouseDot.transform.localScale *=0.7f;
@@ -115,14 +116,16 @@ public class LineDraw : MonoBehaviour {
 	//Show/Remove the spheres on the lines
 	public void ShowDots(bool onOff)  {
 		showSpheres = onOff;
-		// Toggles every child, which includes both the line objects and the spheres.
+		// Toggles the spheres only; the line objects are the children with a LineRenderer.
 		foreach (Transform child in transform)  {
-			child.gameObject.SetActive(showSpheres);
+			if (child.GetComponent<LineRenderer>() == null) child.gameObject.SetActive(showSpheres);
 		}
 
 	}
 	//draws the line
     private void MouseDragged() {
+		// A clear (F) while the button is held destroyed the line; the drag waits for a new press.
+		if (lineRenderer == null) return;
 
 		//little trick to move the mouse dot behind the pointer and also draw it at a certain depth
 		Vector3 pos = Input.mousePosition + (new Vector3 (0, 0, 10));

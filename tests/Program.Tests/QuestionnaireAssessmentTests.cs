@@ -127,7 +127,7 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
-	public void LineDrawGetPointCountsBackFromTheNewestPoint()
+	public void LineDrawGetPointCountsBackFromTheNewestPointAndBHidesOnlyTheDots()
 	{
 		AssessmentLevelManager manager = Assessment();
 		Harness.Run(Submit, "click", "wait 0.5", "click");
@@ -140,6 +140,9 @@ public class QuestionnaireAssessmentTests
 		Harness.Run("up");
 		Assert.Equal(new[] { "AS_LineStart", "AS_LineDraw", "AS_LineDraw", "AS_LineDraw", "AS_LineEnd" }, Harness.Events().Where(e => e.StartsWith("AS_Line")));
 		Assert.Equal(4, GameObject.FindGameObjectsWithTag("line").Length);
+		// B hides the dots and keeps the line.
+		Harness.Run("key b");
+		Assert.Equal(new[] { true }, GameObject.FindGameObjectsWithTag("line").Select(g => g.GetComponent<LineRenderer>() != null));
 		Harness.Run(ResetButton, "click");
 		Assert.Empty(GameObject.FindGameObjectsWithTag("line"));
 		Harness.NoScriptThrew();
