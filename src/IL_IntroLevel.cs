@@ -13,7 +13,7 @@ public class IL_IntroLevel : Level {
 	public bool sessionIDSet;
 	public bool conditionSet;
 
-    private bool FirstUpdate;
+    private bool FirstUpdate = true;
 
 	public UnityEngine.UI.Dropdown ModeSelector;
 

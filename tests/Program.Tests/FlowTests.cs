@@ -168,6 +168,7 @@ public class FlowTests
 		Harness.GoToSection("Intro");
 		Assert.True(WELVEVELData.instance.sessionIDSet);
 		Assert.EndsWith("." + WELVEVELData.instance.machineID, WELVEVELData.instance.sessionID);
+		Assert.Equal((1, true), (PlayerPrefs.GetInt("TutorialMode"), Game.instance.options.TutorialMode));
 		Harness.Run("set ModeSelector 1");
 		Assert.Equal((2, false), (PlayerPrefs.GetInt("TutorialMode"), Game.instance.options.TutorialMode));
 		Harness.Run("set ModeSelector 0");
