@@ -129,8 +129,9 @@ public class TextCardDeck : MonoBehaviour {
 	}
 	
 	public void Reset() {
-		currentCard = 0;
-		DisplayCard();
+		// Moving on from before the first card shows the first card of this condition.
+		currentCard = -1;
+		NextCard(true);
 	}
 	
 	// Update is called once per frame
