@@ -58,6 +58,18 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
+	public void AnArrowOfAQuestionWithoutAGroupIsNotCopiedIntoAnEarlierQuestionsGroup()
+	{
+		AssessmentLevelManager manager = Assessment();
+		manager.levels[2].drawArrows = true;
+		Harness.Run(Submit, "click", "wait 0.5", "click");
+		Harness.Run("world 0 0", "down", "world 2 1", "up");
+		Assert.Single(Logged("AS_CreateArrow"));
+		Assert.Equal(0, manager.levels[1].arrowParent.transform.childCount);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void EmptyAnswersAreRefusedForTextAndChoice()
 	{
 		FullScreenQuestionTextbox quiz = Quiz("Pretest");
@@ -86,6 +98,16 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
+	public void TheRightColumnsSaveButtonOpensAShorterPage()
+	{
+		FullScreenQuestionTextbox quiz = Quiz("Posttest");
+		// The left column's save button, then the right column's choice and save button.
+		Harness.Run("type x", "mouse 467 234", "click", SecondRow1, "click", "mouse 877 294", "click");
+		Assert.Equal(1, quiz.currentPage);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void PagesOutsideTheConditionAreSkippedAndTheLastPageSavedByItsButtonGoesOn()
 	{
 		foreach (ResearchCondition condition in new[] { ResearchCondition.Interactive, ResearchCondition.Observational })
@@ -105,7 +127,7 @@ public class QuestionnaireAssessmentTests
 	}
 
 	[Fact]
-	public void LineDrawGetPointCountsBackFromTheNewestPoint()
+	public void LineDrawGetPointCountsBackFromTheNewestPointAndBHidesOnlyTheDots()
 	{
 		AssessmentLevelManager manager = Assessment();
 		Harness.Run(Submit, "click", "wait 0.5", "click");
@@ -118,6 +140,9 @@ public class QuestionnaireAssessmentTests
 		Harness.Run("up");
 		Assert.Equal(new[] { "AS_LineStart", "AS_LineDraw", "AS_LineDraw", "AS_LineDraw", "AS_LineEnd" }, Harness.Events().Where(e => e.StartsWith("AS_Line")));
 		Assert.Equal(4, GameObject.FindGameObjectsWithTag("line").Length);
+		// B hides the dots and keeps the line.
+		Harness.Run("key b");
+		Assert.Equal(new[] { true }, GameObject.FindGameObjectsWithTag("line").Select(g => g.GetComponent<LineRenderer>() != null));
 		Harness.Run(ResetButton, "click");
 		Assert.Empty(GameObject.FindGameObjectsWithTag("line"));
 		Harness.NoScriptThrew();
