@@ -283,10 +283,10 @@ public class AM_ArrowMakerLevel : Level
             // in 8 attempts gives 62.5. Zero attempts logs 0 so there is no divide by zero.
             WELVEVELData.instance.Log(Game.instance.userID, "AM_Score", (_attempts > 0 ? 100f * questions.Length / _attempts : 0f).ToString());
             WELVEVELData.instance.Log(Game.instance.userID, "AM_LevelComplete", string.Empty);
+            // The web log is written twice, once with each flag value.
+            ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
+            ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
         }
-        // The web log is written twice, once with each flag value.
-        ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
-        ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
         Game.instance.acceptInputs = false; 
         // The coroutine runs on Game.instance, so it keeps going even if this level's object is
         // disabled by the section change.

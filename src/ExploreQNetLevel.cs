@@ -411,8 +411,8 @@ public class ExploreQNetLevel : Level {
 		}
 		
 		// ship game data to the server at this point.
-		ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
-		ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
+		if(WELVEVELData.instance != null) ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
+		if(WELVEVELData.instance != null) ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
 
 		Game.instance.acceptInputs = false;
 		// do the breakup touchy feely with views and stuff

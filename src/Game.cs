@@ -236,7 +236,7 @@ public class Game : MonoBehaviour {
         acceptInputs = true; // resume normal input
         stageCompleteAnimation.gameObject.SetActive(false);
 		
-		ServerConnector.GetComponent<Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
+		if(WELVEVELData.instance != null) ServerConnector.GetComponent<Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
 
         yield return null;
     }

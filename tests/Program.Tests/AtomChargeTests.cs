@@ -112,6 +112,12 @@ public class AtomChargeTests
 	}
 
 	[Fact]
+	public void AWinWithoutTheSessionLogGoesOn()
+	{
+		Harness.WinGoesOnWithoutTheLog("AtomCharge", () => { foreach (QuickAtomData a in Level.atoms) a.isWin = true; Level.NextAtom(); });
+	}
+
+	[Fact]
 	public void ADropCountsOnlyWithinTheRadiusAndAMissReturnsOrVanishes()
 	{
 		AL_AtomLevel level = Take();

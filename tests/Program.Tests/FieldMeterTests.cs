@@ -24,6 +24,9 @@ public class FieldMeterTests
 	}
 
 	[Fact]
+	public void AWinWithoutTheSessionLogGoesOn() { Harness.WinGoesOnWithoutTheLog("FieldMeter", () => Level().StartCoroutine("WinGame")); }
+
+	[Fact]
 	public void InteractiveClicksAreJudgedAtTheMeterAndTheLastAtomGoesOn()
 	{
 		ExploreQNetLevel level = Enter(ResearchCondition.Interactive, 3);

@@ -39,4 +39,15 @@ public static class Harness
 	}
 
 	public static void NoScriptThrew() { Assert.Empty(Host.Errors); }
+
+	/// <summary>With no session log, the section's win still loads the next section.</summary>
+	public static void WinGoesOnWithoutTheLog(string section, Action win)
+	{
+		Start(1);
+		GoToSection(section);
+		WELVEVELData.instance = null; // as in a scene that holds none
+		win();
+		Until(() => Game.instance.currentSection == Scenes.Section(section) + 1);
+		NoScriptThrew();
+	}
 }

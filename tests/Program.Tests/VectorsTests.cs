@@ -71,6 +71,9 @@ public class VectorsTests
 	}
 
 	[Fact]
+	public void AWinWithoutTheSessionLogGoesOn() { Harness.WinGoesOnWithoutTheLog("Vectors", () => Level().WinGame()); }
+
+	[Fact]
 	public void ObservationalLearnersWatchEveryQuestionWorkedAndWon()
 	{
 		Harness.Start(1, ResearchCondition.Observational);
