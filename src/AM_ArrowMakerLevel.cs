@@ -137,6 +137,7 @@ public class AM_ArrowMakerLevel : Level
         tempCard.gameObject.SetActive(false);
         interactiveHelpCards.SetActive(false);
         if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_HelpEnd", string.Empty); }
+        yield return null; // the click that closed card 4 must not close card 5 too
 
         WELVEVELInput.instance.HideCursor();
         Game.instance.acceptInputs = false;
@@ -160,13 +161,14 @@ public class AM_ArrowMakerLevel : Level
             if (questions[currentAtom].atom.isWin)
             {
                 Debug.Log("Atom #" + currentAtom + " is already a win.");
+                currentAtom++;
                 continue;
             }
             yield return StartCoroutine("SpawnAtom");
             yield return new WaitForSeconds(delayTimes.delayBetweenItemsWithinQuestion);
             yield return StartCoroutine("TraceVector");
             yield return new WaitForSeconds(delayTimes.delayBetweenQuestions);
-            NextAtom();
+            currentAtom = (currentAtom + 1) % questions.Length;
         }
 
         Game.instance.acceptInputs = false;
@@ -187,7 +189,7 @@ public class AM_ArrowMakerLevel : Level
             WELVEVELInput.instance.ShowCursor();        
         }
         // IsAllWin marks atoms as won as a side effect, so this loop ends once every tail position
-        // of every question is won. NextAtom wraps to 0, so unwon questions come round again.
+        // of every question is won. The index wraps to 0, so unwon questions come round again.
         while (!IsAllWin())
         {
             LoadAtom(currentAtom);
@@ -202,7 +204,7 @@ public class AM_ArrowMakerLevel : Level
                 yield return StartCoroutine("DrawFromScratch");
                 yield return new WaitForSeconds(delayTimes.delayBetweenQuestions);
             }
-            NextAtom();
+            currentAtom = (currentAtom + 1) % questions.Length;
         }
 
         yield return null;
@@ -692,6 +694,7 @@ public class AM_ArrowMakerLevel : Level
         {
             // _attempts is reset inside the loop, so an empty questions array leaves it as it was.
             questions[i].atom.isWin = false; _attempts = 0;
+            foreach (TailPosition tail in questions[i].tailPositions) { tail.isWin = false; }
         }
         if (Game.instance.sounds.labAmbienceAlt != null && Camera.main.gameObject.GetComponent<AudioSource>() != null)
         {
@@ -751,7 +754,8 @@ public class AM_ArrowMakerLevel : Level
         }
         else if (length < 0)
         {
-            lookVector = (atom.transform.position - arrowPosition);
+            // A point away from the atom: the negative length then turns the arrow toward it.
+            lookVector = arrowPosition + (arrowPosition - atom.transform.position);
         }
         return CreateArrow(arrowPosition, lookVector - arrowPosition, length, isTrace);
     }

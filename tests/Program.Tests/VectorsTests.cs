@@ -15,7 +15,9 @@ public class VectorsTests
 	static void PassHelp()
 	{
 		for (int i = 0; i < 4; i++) Harness.Run("wait 2", "key PageDown");
-		Harness.Run("wait 0.5", "click", "wait 0.5", "click");
+		Harness.Run("wait 0.5", "click");
+		Assert.True(Level().interactiveHelpCards.transform.GetChild(5).gameObject.activeSelf); // card 4's click leaves card 5 up
+		Harness.Run("wait 0.5", "click");
 	}
 
 	static GameObject lastTrace;
@@ -71,6 +73,29 @@ public class VectorsTests
 	}
 
 	[Fact]
+	public void ARestartAsksTheTraceQuestionAgainAndAWonOneIsPassed()
+	{
+		Harness.Start(1, ResearchCondition.Interactive);
+		Harness.GoToSection("Vectors");
+		AM_ArrowMakerLevel level = Level();
+		level.numberOfWorkedTraceAtoms = 0; // question 0 is the trace question
+		PassHelp();
+		Draw(1);
+		Harness.Until(() => level.questions[0].tailPositions[0].isWin);
+		Harness.Run("hold LeftShift", "key R", "free LeftShift");
+		PassHelp();
+		Harness.Until(() => level.arrowMaker.arrowMode == AM_ArrowMaker.ArrowMode.draw);
+		Assert.True(level.currentAtom == 0 && level.traceArrow.activeSelf);
+
+		level.questions[0].tailPositions = new TailPosition[0]; // nothing to draw: won at once
+		Harness.Run("hold LeftShift", "key R", "free LeftShift");
+		PassHelp();
+		Harness.Until(() => level.interactiveHelpCards.activeSelf); // the submit card
+		Assert.Equal(1, level.currentAtom);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void AWinWithoutTheSessionLogGoesOn() { Harness.WinGoesOnWithoutTheLog("Vectors", () => Level().WinGame()); }
 
 	[Fact]
@@ -116,6 +141,8 @@ public class VectorsTests
 		Assert.False(level.quadrantHint.activeSelf);
 		Assert.False(level.CompareArrows(level.CreateArrow(new Vector3(-2, -2, 0), -d, 1, false), trace));
 		Assert.True(level.quadrantHint.activeSelf);
+		// a negative length points the arrow at the atom
+		Assert.True(level.CompareArrows(level.CreateArrow(new Vector3(2, 2, 0), -1f, false), level.CreateArrow(new Vector3(2, 2, 0), -d, 1, false)));
 		Harness.NoScriptThrew();
 	}
 
