@@ -119,7 +119,7 @@ public class AL_DragParticle : MonoBehaviour {
 	
 
 	IEnumerator moveToMouse () {
-		GetComponent<Renderer>().enabled = true;
+		if(isDrag) GetComponent<Renderer>().enabled = true;
 		while(isDrag) {
 			// catch case - the mouse moved too fast for the lerp to keep up
 			if(Vector3.Distance(transform.position, mousePosition + offset) > 100 || Vector3.Distance(transform.position, mousePosition + offset) < 1) { 
@@ -134,7 +134,7 @@ public class AL_DragParticle : MonoBehaviour {
 	// When user releases their drag on the screen.
 	public void OnMouseUp () {
 		Debug.Log ("MOUSE UP ON" + gameObject.name);
-		if (!Game.instance.acceptInputs) return;
+		if (!isDrag || !Game.instance.acceptInputs) return;
 		if (Game.instance.options.condition == ResearchCondition.Observational) return;
 		// The click delay is shared with the drag controls, so one release can't both drop a
 		// particle and start a new one.
@@ -146,7 +146,8 @@ public class AL_DragParticle : MonoBehaviour {
 			return;
 		}
 		
-		// Claimed only after the atom check, so a refused click doesn't use up the delay.
+		// Claimed only after the atom check and by the dragged particle, so a refused click or a
+		// particle at rest doesn't use up the delay.
 		AL_ElectronDragStart.nextClickTime = Time.time + clickDelay;
 		
 		// if is dragging, it has to place the particle in such a way that it sticks to the atom if hitting, or returns to original spot.

@@ -61,9 +61,10 @@ public class AL_ElectronDragStart : MonoBehaviour {
 	
 	public GameObject Spawn() {
 		if(removeParticlesFromAtom) {
-			// An electron or proton can't be removed when that count is already 0.
+			// An electron, proton or neutron can't be removed when that count is already 0.
 			if( (atom.electronCount <= 0 && chargeOfParticles < 0)
-			|| 	(atom.protonCount <= 0 && chargeOfParticles > 0) )
+			|| 	(atom.protonCount <= 0 && chargeOfParticles > 0)
+			|| 	(atom.neutronCount <= 0 && chargeOfParticles == 0) )
 			{
 				return null;
 			}
@@ -76,6 +77,10 @@ public class AL_ElectronDragStart : MonoBehaviour {
 			else if(chargeOfParticles < 0)
 			{
 				atom.electronCount--;
+			}
+			else
+			{
+				atom.neutronCount--;
 			}
 			
 			// Spheres are refreshed right after the count drops, so the removed particle leaves
@@ -98,7 +103,8 @@ public class AL_ElectronDragStart : MonoBehaviour {
 			// Without removal the count must stay below the node array length, or there would be
 			// no node for the particle to show on.
 			if( (atom.electronCount > atom.electrons.Length - 1 && chargeOfParticles < 0)
-			|| 	(atom.protonCount > atom.protons.Length - 1 && chargeOfParticles > 0) ) //if we can't get the node, then this method would cause a crash. so don't run the code that would try that.
+			|| 	(atom.protonCount > atom.protons.Length - 1 && chargeOfParticles > 0)
+			|| 	(atom.neutronCount > atom.neutrons.Length - 1 && chargeOfParticles == 0) ) //if we can't get the node, then this method would cause a crash. so don't run the code that would try that.
 			{
 				return null;
 			}

@@ -112,6 +112,24 @@ public class AtomChargeTests
 	}
 
 	[Fact]
+	public void ANeutronTakenOutAndBackKeepsItsCountAndAHiddenParticleStaysOutOfTheWay()
+	{
+		AL_AtomLevel level = Take(); // atom 1: two of each
+		Host.Find("AtomProtons").GetComponent<AL_ElectronDragStart>().chargeOfParticles = 0; // a neutron control
+		Harness.Run("world -0.8 0.2", "click");
+		Assert.Equal(1, level.atom.neutronCount);
+		Harness.Run("world -1 0.5", "wait 0.6", "click", "wait 0.6");
+		Assert.Equal(2, level.atom.neutronCount);
+
+		GameObject hidden = level.electronSpawnBox.GetComponent<AL_DragParticleSpawner>().SpawnDragger();
+		Harness.Run("frames 1");
+		Assert.False(hidden.GetComponent<Renderer>().enabled);
+		Harness.Run("world -5 -3", "click", "world -1 0.5", "wait 0.6", "click");
+		Assert.Equal(3, level.atom.electronCount);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
 	public void AWinWithoutTheSessionLogGoesOn()
 	{
 		Harness.WinGoesOnWithoutTheLog("AtomCharge", () => { foreach (QuickAtomData a in Level.atoms) a.isWin = true; Level.NextAtom(); });
