@@ -251,10 +251,10 @@ public class AL_AtomLevel : Level {
 	public void NextAtom() {
 		if(isAllWin()) {
 			if(WELVEVELData.instance != null) WELVEVELData.instance.Log(Game.instance.userID, "AL_Attempts", _attempts.ToString());
-			// Score is atoms divided by Calculate presses, times 100. For example, 4 atoms solved
-			// in 8 attempts logs 50. Worked examples never pass through DoCalculateButton, so they
-			// add no attempts.
-			if(WELVEVELData.instance != null) WELVEVELData.instance.Log(Game.instance.userID, "AL_Score", (100f * ((float)(atoms.Length)/(_attempts))).ToString());
+			// Score is the learner's atoms divided by Calculate presses, times 100. For example, 4
+			// atoms solved in 8 attempts logs 50. Worked examples never pass through
+			// DoCalculateButton, so they add no attempts and are not counted; no attempts logs 0.
+			if(WELVEVELData.instance != null) WELVEVELData.instance.Log(Game.instance.userID, "AL_Score", (_attempts > 0 ? 100f * ((float)(atoms.Length - numWorkedExamples)/(_attempts)) : 0f).ToString());
 			
 			StartCoroutine("DoWinGame");
 			return;

@@ -116,6 +116,7 @@ public class LightningLevel : Level {
 		cloudChargePoint.numberOfNegatives = 0;
 		cloudChargePoint.numberOfPositives = 0;
 		partialCharge = 0;
+		currentDropTime = 0;
 		bargraph.SetGraph(0);
 		base.Reset ();
 

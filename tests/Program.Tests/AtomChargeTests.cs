@@ -179,18 +179,18 @@ public class AtomChargeTests
 	[Fact]
 	public void ScoreIsAtomsOverCalculatePresses()
 	{
-		AL_AtomLevel level = Take();
-		level.LoadAtom(level.currentAtom = 0);
+		AL_AtomLevel level = Take(); // at atom 1: the worked example's atom 0 is not the learner's
+		level.atoms[0].isWin = true;
 		Calculate();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 2; i++)
 		{
 			level.atom.electronCount = level.atom.protonCount - (int)level.atoms[level.currentAtom].targetCharge;
 			Calculate();
 		}
 		Assert.True(level.isAllWin());
 		string[] log = WELVEVELData.instance.GetWebLog().Split('\n');
-		Assert.Contains(log, l => l.Contains(",AL_Attempts,4,"));
-		Assert.Contains(log, l => l.Contains(",AL_Score,75,"));
+		Assert.Contains(log, l => l.Contains(",AL_Attempts,3,"));
+		Assert.Contains(log, l => l.Contains(",AL_Score,66.66667,"));
 		Harness.NoScriptThrew();
 	}
 }
