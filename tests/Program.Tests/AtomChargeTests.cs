@@ -112,6 +112,30 @@ public class AtomChargeTests
 	}
 
 	[Fact]
+	public void ANeutronTakenOutAndBackKeepsItsCountAndAHiddenParticleStaysOutOfTheWay()
+	{
+		AL_AtomLevel level = Take(); // atom 1: two of each
+		Host.Find("AtomProtons").GetComponent<AL_ElectronDragStart>().chargeOfParticles = 0; // a neutron control
+		Harness.Run("world -0.8 0.2", "click");
+		Assert.Equal(1, level.atom.neutronCount);
+		Harness.Run("world -1 0.5", "wait 0.6", "click", "wait 0.6");
+		Assert.Equal(2, level.atom.neutronCount);
+
+		GameObject hidden = level.electronSpawnBox.GetComponent<AL_DragParticleSpawner>().SpawnDragger();
+		Harness.Run("frames 1");
+		Assert.False(hidden.GetComponent<Renderer>().enabled);
+		Harness.Run("world -5 -3", "click", "world -1 0.5", "wait 0.6", "click");
+		Assert.Equal(3, level.atom.electronCount);
+		Harness.NoScriptThrew();
+	}
+
+	[Fact]
+	public void AWinWithoutTheSessionLogGoesOn()
+	{
+		Harness.WinGoesOnWithoutTheLog("AtomCharge", () => { foreach (QuickAtomData a in Level.atoms) a.isWin = true; Level.NextAtom(); });
+	}
+
+	[Fact]
 	public void ADropCountsOnlyWithinTheRadiusAndAMissReturnsOrVanishes()
 	{
 		AL_AtomLevel level = Take();
@@ -155,18 +179,18 @@ public class AtomChargeTests
 	[Fact]
 	public void ScoreIsAtomsOverCalculatePresses()
 	{
-		AL_AtomLevel level = Take();
-		level.LoadAtom(level.currentAtom = 0);
+		AL_AtomLevel level = Take(); // at atom 1: the worked example's atom 0 is not the learner's
+		level.atoms[0].isWin = true;
 		Calculate();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 2; i++)
 		{
 			level.atom.electronCount = level.atom.protonCount - (int)level.atoms[level.currentAtom].targetCharge;
 			Calculate();
 		}
 		Assert.True(level.isAllWin());
 		string[] log = WELVEVELData.instance.GetWebLog().Split('\n');
-		Assert.Contains(log, l => l.Contains(",AL_Attempts,4,"));
-		Assert.Contains(log, l => l.Contains(",AL_Score,75,"));
+		Assert.Contains(log, l => l.Contains(",AL_Attempts,3,"));
+		Assert.Contains(log, l => l.Contains(",AL_Score,66.66667,"));
 		Harness.NoScriptThrew();
 	}
 }
