@@ -174,8 +174,10 @@ public class AL_AtomLevel : Level {
 		Game.instance.acceptInputs = false;
 		if(WELVEVELData.instance != null) WELVEVELData.instance.Log(Game.instance.userID, "AL_LevelComplete", string.Empty);
 		// The web log is written once with each flag value.
-		if(WELVEVELData.instance != null) ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
-		if(WELVEVELData.instance != null) ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
+		if(WELVEVELData.instance != null) {
+			ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), true);
+			ServerConnector.GetComponent<DrasaRa.Api.Sandbox>().WriteToFile(WELVEVELData.instance.GetWebLog(), false);
+		}
 		// The win flow blocks input, logs, and waits for the stage-complete sequence and a delay
 		// before moving on.
 		yield return Game.instance.StartCoroutine("DoStageComplete");
