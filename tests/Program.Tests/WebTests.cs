@@ -29,6 +29,8 @@ public sealed class ApiServer : IDisposable
 			m = Regex.Match(line, @"Now listening on: (http://127\.0\.0\.1:\d+)");
 		Assert.True(m.Success, "the ApiServer did not start");
 		HttpClient.DefaultProxy = new WebProxy(m.Groups[1].Value);
+		// A first request warms the server, so a game's sign-in ends within the four seconds it waits.
+		using (HttpClient client = new HttpClient()) client.PostAsync("http://dev.studio.example/api/users/authenticate", null).Wait();
 	}
 
 	public string Stored(string path) { string f = Path.Combine(Data, path); return File.Exists(f) ? File.ReadAllText(f) : null; }
