@@ -38,7 +38,7 @@ public class AM_ArrowMaker : MonoBehaviour {
 
 					newArrow = (GameObject)Instantiate (Resources.Load ("3dArrow"), Camera.main.ScreenToWorldPoint (WELVEVELInput.instance.users [WELVEVELInput.instance.mouseUser].position), Quaternion.identity);
 					newArrow.name = "Arrow";
-					arrowParam = (AM_ArrowParameters)newArrow.GetComponent<AM_ArrowParameters> ();
+					arrowParam = newArrow.GetComponent<AM_ArrowParameters> ();
 					newArrow.transform.parent = Game.instance.objectsToBeDeleted;
 					drawingArrow = true;
 					if (level.meter != null)

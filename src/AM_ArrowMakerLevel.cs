@@ -133,7 +133,7 @@ public class AM_ArrowMakerLevel : Level
         for (int i = 0; i < interactiveHelpCards.transform.childCount; i++) { interactiveHelpCards.transform.GetChild(i).gameObject.SetActive(false); }
         Transform tempCard = interactiveHelpCards.transform.GetChild(4);
         tempCard.gameObject.SetActive(true);
-        while (!WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].click) { yield return null; }
+        while (!WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].click) { yield return null; }
         tempCard.gameObject.SetActive(false);
         interactiveHelpCards.SetActive(false);
         if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_HelpEnd", string.Empty); }
@@ -145,7 +145,7 @@ public class AM_ArrowMakerLevel : Level
         for (int i = 0; i < interactiveHelpCards.transform.childCount; i++) { interactiveHelpCards.transform.GetChild(i).gameObject.SetActive(false); }
         tempCard = interactiveHelpCards.transform.GetChild(5);
         tempCard.gameObject.SetActive(true);
-        while (!WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].click) { yield return null; }
+        while (!WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].click) { yield return null; }
         tempCard.gameObject.SetActive(false);
         interactiveHelpCards.SetActive(false);
         yield return new WaitForSeconds(delayTimes.delayBetweenQuestions);
@@ -179,7 +179,7 @@ public class AM_ArrowMakerLevel : Level
         for (int i = 0; i < interactiveHelpCards.transform.childCount; i++) { interactiveHelpCards.transform.GetChild(i).gameObject.SetActive(false); }
         tempCard = interactiveHelpCards.transform.GetChild(5);
         tempCard.gameObject.SetActive(true);
-        while (!WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].click) { yield return null; }
+        while (!WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].click) { yield return null; }
         tempCard.gameObject.SetActive(false);
         interactiveHelpCards.SetActive(false);
 
@@ -236,7 +236,7 @@ public class AM_ArrowMakerLevel : Level
         for (int i = 0; i < interactiveHelpCards.transform.childCount; i++) { interactiveHelpCards.transform.GetChild(i).gameObject.SetActive(false); }
         Transform tempCard = interactiveHelpCards.transform.GetChild(4);
         tempCard.gameObject.SetActive(true);
-        while (!WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].click) { yield return null; }
+        while (!WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].click) { yield return null; }
         tempCard.gameObject.SetActive(false);
         interactiveHelpCards.SetActive(false);
         if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_HelpEnd", string.Empty); }
@@ -825,13 +825,13 @@ public class AM_ArrowMakerLevel : Level
         tempCard.gameObject.SetActive(true);
         yield return new WaitForSeconds(Game.instance.options.delayTimes.minTimeToShowHelp);
         // The single | evaluates both sides every frame. Either a held click or PageDown moves on.
-        while (!(WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
+        while (!(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
         tempCard.gameObject.SetActive(false);
 
         tempCard = interactiveHelpCards.transform.GetChild(1);
         tempCard.gameObject.SetActive(true);
         yield return new WaitForSeconds(Game.instance.options.delayTimes.minTimeToShowHelp);
-        while (!(WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
+        while (!(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
         tempCard.gameObject.SetActive(false);
 
         tempCard = interactiveHelpCards.transform.GetChild(2);
@@ -855,13 +855,13 @@ public class AM_ArrowMakerLevel : Level
 
         AudioSource.PlayClipAtPoint(Game.instance.sounds.success, Camera.main.transform.position, Game.instance.options.FXVolume);
         yield return new WaitForSeconds(Game.instance.sounds.success.length);
-        while (!(WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
+        while (!(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
         tempCard.gameObject.SetActive(false);
 
         tempCard = interactiveHelpCards.transform.GetChild(3);
         tempCard.gameObject.SetActive(true);
         yield return new WaitForSeconds(Game.instance.options.delayTimes.minTimeToShowHelp);
-        while (!(WELVEVELInput.instance.users[(int)WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
+        while (!(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].clickHold | (Input.GetKeyDown(KeyCode.PageDown)))) { yield return null; }
         tempCard.gameObject.SetActive(false);
 
         Destroy(currentArrow);

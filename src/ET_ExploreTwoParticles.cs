@@ -663,7 +663,7 @@ public class ET_ExploreTwoParticles : Level
             float x = Mathf.Abs(meterValue);
             // Example: 12345.6 gives s "12345.600", so the digits show 1, 2, '.', 3. x % 100 is
             // 45.6, powerString is "12300", and the exponent slot shows 3 (12.3E3).
-            string powerString = string.Empty + ((float)(x - (x % 100)));
+            string powerString = string.Empty + (x - (x % 100));
             
             numbers[5].text = string.Empty + (powerString.Length-2);
         }

@@ -73,7 +73,7 @@ public class ET_Universe : MonoBehaviour {
             }
             float distance = Vector3.Distance( position, particle.position );
             // Inverse-square magnitude; at distance 0 this divides by zero and yields infinity.
-            float forceMag = GameManager.kModifier * Mathf.Abs(particle.charge) * 1.0f / (distance * distance);
+            float forceMag = GameManager.kModifier * Mathf.Abs(particle.charge) / (distance * distance);
             Vector3 direction = position - particle.position;
             direction.Normalize();
             // Field points away from positive and toward negative charge, hence the flip for

@@ -56,8 +56,8 @@ public class FH_Target : MonoBehaviour {
           {
             // A placed charge overlapping the target is left alone while input is off, in the
             // observational condition, or when placement inside the target is allowed.
-            if(((Game)Game.instance).acceptInputs == false ||
-               ((Game)Game.instance).options.condition == ResearchCondition.Observational ||
+            if(Game.instance.acceptInputs == false ||
+               Game.instance.options.condition == ResearchCondition.Observational ||
                canWePlaceAtomsInsideTarget == true)
             {
               //Do nothing, we're just helping them get to the target here!              

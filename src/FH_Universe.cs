@@ -92,7 +92,7 @@ public class FH_Universe : MonoBehaviour {
 			// Inverse-square field: for example kModifier 1 and charge 2 at distance 2 give
 			// 1*2/(2*2) = 0.5.
 			float distance = Vector3.Distance(position, particle.position);
-			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge) * 1.0f) / (distance * distance);
+			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
 			
 			Vector3 tempVector = (position - particle.position);
 			tempVector.Normalize();

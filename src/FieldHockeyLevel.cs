@@ -68,7 +68,7 @@ public class FieldHockeyLevel : Level {
         if (WELVEVELData.instance != null)
         {
           WELVEVELData.instance.Log(
-            ((Game)Game.instance).userID,
+            Game.instance.userID,
             "FH_ResearcherVictory",
             "Q:" + currentBoard + "|" + AtomLocationLogString()
             );
@@ -189,23 +189,23 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_LevelComplete",
         string.Empty
         );
     }
 
-    ((Game)Game.instance).acceptInputs = false;
+    Game.instance.acceptInputs = false;
     
-    yield return ((Game)Game.instance).StartCoroutine("DoStageComplete");
+    yield return Game.instance.StartCoroutine("DoStageComplete");
     // Input is kept off until the next section is entered; the observational condition never gets
     // input back.
-    yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+    yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
     Game.instance.NextSection();
 
-    if (((Game)Game.instance).options.condition != ResearchCondition.Observational)
+    if (Game.instance.options.condition != ResearchCondition.Observational)
     {
-      ((Game)Game.instance).acceptInputs = true;
+      Game.instance.acceptInputs = true;
     }
 
     yield return null;
@@ -221,7 +221,7 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_QuestionStart",
         currentBoard.ToString()
         );
@@ -261,7 +261,7 @@ public class FieldHockeyLevel : Level {
   public IEnumerator RunSimulation()
   {
     //set some variables in simulation case
-    ((Game)Game.instance).acceptInputs = false;
+    Game.instance.acceptInputs = false;
     WELVEVELInput.instance.HideCursor();
     
     //activate help screens
@@ -276,13 +276,13 @@ public class FieldHockeyLevel : Level {
     // ends the level, and a board without example data ends the run.
     while(currentBoard < boards.Length)
     {
-      yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+      yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
       if(currentBoard >= exampleData.Length) {break;}
       yield return StartCoroutine("WorkedExample");
       if(isAllWin()) {yield break;}
     
     }
-    yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+    yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
     //Victory!
     yield return StartCoroutine("DoWinGame");
     
@@ -292,7 +292,7 @@ public class FieldHockeyLevel : Level {
   public IEnumerator DoInteraction()
   {
     //handle scene interaction prior to child actions
-    ((Game)Game.instance).acceptInputs = false;
+    Game.instance.acceptInputs = false;
     
     WELVEVELInput.instance.HideCursor();
     
@@ -301,19 +301,19 @@ public class FieldHockeyLevel : Level {
     
     //other gameplay stuff, no events - activate first board
     LoadBoard(currentBoard);
-    ((Game)Game.instance).acceptInputs = true;
+    Game.instance.acceptInputs = true;
     WELVEVELInput.instance.ShowCursor();
     yield return null;
   }
   
   public IEnumerator WorkedExample()
   {
-    ((Game)Game.instance).acceptInputs = false;
+    Game.instance.acceptInputs = false;
 
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_WorkedExampleStart",
         currentBoard.ToString()
         );
@@ -326,7 +326,7 @@ public class FieldHockeyLevel : Level {
     {
     //for conditions other than observational, when we repeat the worked examples,
     //we just do the last example for each question.
-    if (((Game)Game.instance).options.condition != ResearchCondition.Observational)
+    if (Game.instance.options.condition != ResearchCondition.Observational)
     {
       // Outside the observational condition only the final step is shown; the loop then runs once.
       currentLocation =
@@ -337,11 +337,11 @@ public class FieldHockeyLevel : Level {
     int currentIon = 0;
     while (currentIon < exampleData[currentBoard].ions.Length)
     {
-      if(((Game)Game.instance).sounds.dragStart != null)
+      if(Game.instance.sounds.dragStart != null)
       {
-        AudioSource.PlayClipAtPoint(((Game)Game.instance).sounds.dragStart,
+        AudioSource.PlayClipAtPoint(Game.instance.sounds.dragStart,
           Camera.main.transform.position,
-          ((Game)Game.instance).options.FXVolume);
+          Game.instance.options.FXVolume);
       }
         FH_DragIon tempIon = ions[currentIon];
         // A squared distance above 2 means farther than about 1.41 units; Lerp by exampleMoveSpeed
@@ -359,17 +359,17 @@ public class FieldHockeyLevel : Level {
           
     	  tempIon.GetComponent<FH_ChargedParticle>().isActive = true;
     	  
-        if(((Game)Game.instance).sounds.dragEnd != null)
+        if(Game.instance.sounds.dragEnd != null)
         {
-          AudioSource.PlayClipAtPoint(((Game)Game.instance).sounds.dragEnd,
+          AudioSource.PlayClipAtPoint(Game.instance.sounds.dragEnd,
             Camera.main.transform.position,
-            ((Game)Game.instance).options.FXVolume);
+            Game.instance.options.FXVolume);
         }
-        yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+        yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
         currentIon++;
       }
       
-      yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+      yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
       
       //Toggle Active
       if(currentUniverse.isFrozen)
@@ -382,11 +382,11 @@ public class FieldHockeyLevel : Level {
       //Try Again
       if (!currentUniverse.isFrozen)
       {
-        yield return ((Game)Game.instance).StartCoroutine("DoTryAgain");
+        yield return Game.instance.StartCoroutine("DoTryAgain");
         ResetBoard();
       }
     
-      yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+      yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
       
       currentLocation++;
     }
@@ -394,15 +394,15 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_WorkedExampleEnd",
         currentBoard.ToString()
         );
     }
 
-    if (((Game)Game.instance).options.condition != ResearchCondition.Observational)
+    if (Game.instance.options.condition != ResearchCondition.Observational)
     {
-      ((Game)Game.instance).acceptInputs = true;
+      Game.instance.acceptInputs = true;
     }
 
     yield return null;
@@ -415,20 +415,20 @@ public class FieldHockeyLevel : Level {
 
     base.Reset();
     
-    if(((Game)Game.instance).sounds.labAmbienceAlt != null &&
+    if(Game.instance.sounds.labAmbienceAlt != null &&
        Camera.main.gameObject.GetComponent<AudioSource>() != null)
     {
-      Camera.main.gameObject.GetComponent<AudioSource>().clip = ((Game)Game.instance).sounds.labAmbienceAlt;
+      Camera.main.gameObject.GetComponent<AudioSource>().clip = Game.instance.sounds.labAmbienceAlt;
       Camera.main.gameObject.GetComponent<AudioSource>().loop = true;
-      Camera.main.gameObject.GetComponent<AudioSource>().volume = ((Game)Game.instance).options.ambientVolume;
+      Camera.main.gameObject.GetComponent<AudioSource>().volume = Game.instance.options.ambientVolume;
       Camera.main.gameObject.GetComponent<AudioSource>().Play();
     }
 
-    if(((Game)Game.instance).options.condition == ResearchCondition.Narrative)
+    if(Game.instance.options.condition == ResearchCondition.Narrative)
     {
       Game.instance.NextSection();
     }
-    else if(((Game)Game.instance).options.condition == ResearchCondition.Observational)
+    else if(Game.instance.options.condition == ResearchCondition.Observational)
     {
       foreach(GameObject go in ObservationalOffElements)
       {
@@ -436,7 +436,7 @@ public class FieldHockeyLevel : Level {
       }
       StartCoroutine("RunSimulation");
     }
-    else if (((Game)Game.instance).options.condition == ResearchCondition.Interactive)
+    else if (Game.instance.options.condition == ResearchCondition.Interactive)
     {
       foreach(GameObject go in InteractiveOffElements)
       {
@@ -444,7 +444,7 @@ public class FieldHockeyLevel : Level {
       }
       StartCoroutine("DoInteraction");
     }
-    else if (((Game)Game.instance).options.condition == ResearchCondition.Gamified)
+    else if (Game.instance.options.condition == ResearchCondition.Gamified)
     {
       // The gamified condition hides the narrative elements and then runs the same interaction as
       // the interactive condition.
@@ -479,7 +479,7 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_UniverseReset",
         "Q:" + currentBoard + "|" + AtomLocationLogString()
         );
@@ -496,7 +496,7 @@ public class FieldHockeyLevel : Level {
       if (WELVEVELData.instance != null)
       {
         WELVEVELData.instance.Log(
-          ((Game)Game.instance).userID,
+          Game.instance.userID,
           "FH_UniverseActivated",
           "Q:" + currentBoard + "|" + AtomLocationLogString()
           );
@@ -511,11 +511,11 @@ public class FieldHockeyLevel : Level {
       
       wallpaper.GetComponent<Renderer>().material = activeMaterial;
       
-      if(((Game)Game.instance).sounds.activateField != null)
+      if(Game.instance.sounds.activateField != null)
       {
-        AudioSource.PlayClipAtPoint(((Game)Game.instance).sounds.activateField,
+        AudioSource.PlayClipAtPoint(Game.instance.sounds.activateField,
           Camera.main.transform.position,
-          ((Game)Game.instance).options.FXVolume);
+          Game.instance.options.FXVolume);
       }
       
       activateButton.GetComponent<Renderer>().material.mainTexture = activateButton.downTexture;
@@ -532,7 +532,7 @@ public class FieldHockeyLevel : Level {
       if (WELVEVELData.instance != null)
       {
         WELVEVELData.instance.Log(
-          ((Game)Game.instance).userID,
+          Game.instance.userID,
           "FH_UniverseDeactivated",
           "Q:" + currentBoard + "|" + AtomLocationLogString()
           );
@@ -546,11 +546,11 @@ public class FieldHockeyLevel : Level {
       
       wallpaper.GetComponent<Renderer>().material = inactiveMaterial;
       
-      if(((Game)Game.instance).sounds.deactivateField != null)
+      if(Game.instance.sounds.deactivateField != null)
       {
-        AudioSource.PlayClipAtPoint(((Game)Game.instance).sounds.deactivateField,
+        AudioSource.PlayClipAtPoint(Game.instance.sounds.deactivateField,
           Camera.main.transform.position,
-          ((Game)Game.instance).options.FXVolume);
+          Game.instance.options.FXVolume);
       }
       
       foreach (FH_DragIon dragIon in currentUniverse.gameObject.GetComponentsInChildren<FH_DragIon>())
@@ -618,7 +618,7 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_CorrectAnswer",
         "Q:" + currentBoard + "|" + AtomLocationLogString()
         );
@@ -634,8 +634,8 @@ public class FieldHockeyLevel : Level {
     boards[currentBoard].isWin = true;
     SetUniverseActive(false);
 
-    yield return ((Game)Game.instance).StartCoroutine("DoVictory");
-    yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.delayBetweenQuestions);
+    yield return Game.instance.StartCoroutine("DoVictory");
+    yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
 
     if (isAllWin())
     {
@@ -654,13 +654,13 @@ public class FieldHockeyLevel : Level {
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_HelpStart",
         string.Empty
         );
     }
 
-    ((Game)Game.instance).acceptInputs = false;
+    Game.instance.acceptInputs = false;
     
     //disable help text cards
     interactiveHelpCards.SetActive(true);
@@ -676,7 +676,7 @@ public class FieldHockeyLevel : Level {
       card.gameObject.SetActive(true);
       
       //Wait a minimal amount of time to read
-      yield return new WaitForSeconds(((Game)Game.instance).options.delayTimes.minTimeToShowHelp);
+      yield return new WaitForSeconds(Game.instance.options.delayTimes.minTimeToShowHelp);
       
       
       //Check for "dismissal" of card
@@ -692,15 +692,15 @@ public class FieldHockeyLevel : Level {
     
     //End help commentary
     interactiveHelpCards.SetActive(false);
-    if (((Game)Game.instance).options.condition != ResearchCondition.Observational)
+    if (Game.instance.options.condition != ResearchCondition.Observational)
     {
-      ((Game)Game.instance).acceptInputs = true;
+      Game.instance.acceptInputs = true;
     }
 
     if (WELVEVELData.instance != null)
     {
       WELVEVELData.instance.Log(
-        ((Game)Game.instance).userID,
+        Game.instance.userID,
         "FH_HelpEnd",
         string.Empty
         );

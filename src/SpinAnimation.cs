@@ -30,9 +30,9 @@ public class SpinAnimation : MonoBehaviour {
         {
             // Each axis flag becomes 0 or 1. randomMultiplier stays 1, so the int cast keeps that
             // value.
-            int _x = (int)(1 * (x == true ? 1 : 0) * randomMultiplier);
-            int _y = (int)(1 * (y == true ? 1 : 0) * randomMultiplier);
-            int _z = (int)(1 * (z == true ? 1 : 0) * randomMultiplier);
+            int _x = (int)((x ? 1 : 0) * randomMultiplier);
+            int _y = (int)((y ? 1 : 0) * randomMultiplier);
+            int _z = (int)((z ? 1 : 0) * randomMultiplier);
             // The rotation is in degrees per frame, so the visible speed depends on frame rate.
             transform.Rotate(_x * spinSpeed, _y * spinSpeed,_z * spinSpeed);
         }

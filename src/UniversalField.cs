@@ -89,7 +89,7 @@ public class UniversalField : MonoBehaviour {
 			float distance = Vector3.Distance(position, particle.position);
 			// The field falls off with the square of distance: charge 3 at distance 3 with
 			// kModifier 1 gives 3/9, about 0.33.
-			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge) * 1.0f) / (distance * distance);
+			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
 			
 			Vector3 tempVector = (position - particle.position);
 			tempVector.Normalize();

@@ -264,7 +264,7 @@ public class WELVEVELData : MonoBehaviour
 	
 	public void AddPulse(string eventName, int timeBetweenPulses)
 	{
-		AddPulse(eventName, null, (float) timeBetweenPulses);
+		AddPulse(eventName, null, timeBetweenPulses);
 	}
 	
 	public void AddPulse(string eventName, string eventDataCallbackFunction, float timeBetweenPulses)

@@ -65,7 +65,7 @@ namespace DrasaRa.Api {
 				}
 				catch (ArgumentNullException e){
 					Debug.Log("Bad _data path passed when attempting to write to file :");
-					Debug.Log(e.Message.ToString());
+					Debug.Log(e.Message);
 				}
 			}
 
