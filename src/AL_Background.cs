@@ -4,8 +4,6 @@ public class AL_Background : MonoBehaviour {
 	
 	public AL_Atom atom;
 	
-	public AL_Background () {}
-	
 	// Use this for initialization
 	void Start () {
 	}

@@ -1,13 +1,9 @@
 using UnityEngine;
 
-using System.Xml.Serialization;
-
 public class AL_CalculateButton : MonoBehaviour {
 	
 	public Texture2D upTexture;
 	public Texture2D downTexture;
-	
-	public AL_CalculateButton () {}
 	
 	
 	/// <summary>

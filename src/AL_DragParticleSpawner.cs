@@ -12,8 +12,6 @@ public class AL_DragParticleSpawner : MonoBehaviour {
 	
 	public int chargeOfParticles = -1;
 	
-	public AL_DragParticleSpawner () {}
-	
 	// Use this for initialization
 	void Start () {
 	

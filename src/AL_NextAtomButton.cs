@@ -4,8 +4,6 @@ public class AL_NextAtomButton : MonoBehaviour {
 	
 	public AL_AtomLevel atomLevel;
 	
-	public AL_NextAtomButton () {}
-	
 	/// <summary>
 	/// Ignored while inputs are locked.
 	/// </summary>

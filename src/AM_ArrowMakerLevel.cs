@@ -745,7 +745,7 @@ public class AM_ArrowMakerLevel : Level
     /// </summary>
     public GameObject CreateArrow(Vector3 arrowPosition, float length, bool isTrace)
     {
-        Debug.Log("Length: " + length + " | " + atom.GetE((new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0))));
+        Debug.Log("Length: " + length + " | " + atom.GetE(new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0)));
         Vector3 lookVector = new Vector3();
         if (length > 0)
         {
@@ -797,7 +797,7 @@ public class AM_ArrowMakerLevel : Level
 
     public GameObject CreateTargetArrow()
     {
-        return CreateArrow(new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0), atom.GetE((new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0))), true);
+        return CreateArrow(new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0), atom.GetE(new Vector3(WELVEVELInput.instance.users[0].position.x, WELVEVELInput.instance.users[0].position.y, 0)), true);
     }
 
     public void FlashTarget()

@@ -7,8 +7,6 @@ public class Billboard : MonoBehaviour
 	/// </summary>
 	public Camera m_Camera;
 	
-	public Billboard () {}
-	
 	void Start () {
 		if (m_Camera==null)
 			m_Camera = Camera.main;

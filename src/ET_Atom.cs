@@ -143,6 +143,6 @@ public class ET_Atom : MonoBehaviour {
 	{
 		// Uses the full distance, while ExploreQNetLevel halves it and squares r. With kMod*charge
 		// = 8 both give 2 at distance 4, but at distance 2 this gives 4 and the level gives 8.
-		return Game.instance.kMod * (((charge))/GetR2(point));
+		return Game.instance.kMod * (charge/GetR2(point));
 	}
 }

@@ -13,7 +13,7 @@ public class ET_Questions
     public float targetValue;
     public bool isWin; 
     public bool hasBeenActivated;
-};
+}
 
 /// <summary>
 /// Positions atom1's handle moves to, in order, during a worked example.

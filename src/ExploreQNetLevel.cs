@@ -594,7 +594,6 @@ public class ExploreQNetLevel : Level {
 		if(Game.instance.options.condition == ResearchCondition.A)
 		{
 			// Condition A starts no sequence here.
-			;
 		}
 		else if(Game.instance.options.condition == ResearchCondition.Observational) // watch the professor do it piecemeal.
 		{

@@ -201,7 +201,7 @@ public class Game : MonoBehaviour {
         yield return (new WaitForSeconds(4));
         if (ServerConnector.GetComponent<Sandbox>().WebSessionObject.GetComponent<WebSession>().GetUser() == null) yield break;
         Debug.Log("Setting Authentication Information");
-        WELVEVELData.instance.sessionID = ServerConnector.GetComponent<Sandbox>().ProvideToken(); ;
+        WELVEVELData.instance.sessionID = ServerConnector.GetComponent<Sandbox>().ProvideToken();
         userID = ServerConnector.GetComponent<Sandbox>().ProvideUsername();
         displayName = ServerConnector.GetComponent<Sandbox>().ProvideDisplayName();
         WELVEVELData.instance.sessionIDSet = true; 
