@@ -250,8 +250,7 @@ public class BalloonWallMove : MonoBehaviour {
 
 	public float GetYPosition()
 	{
-		float yPos = electrons.transform.position.y;
-		return yPos;
+		return electrons.transform.position.y;
 	}
 
 

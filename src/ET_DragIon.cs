@@ -31,20 +31,14 @@ public class ET_DragIon : MonoBehaviour
 
     private float GetRandomPosition(float _b)
     {
-        float _rnd = 0.0f;
-        _rnd = Random.Range(-_b, _b);
-
-        return _rnd;
+        return Random.Range(-_b, _b);
     }
 
     public Vector3 SetRandomPosition(Vector3 _v)
     {
         // x and y each shift by up to RandomStartModifier on that axis. For example, 1.5 gives a
         // shift within -1.5 to 1.5. z is always _kludgeFloat.
-        Vector3 _randCords = new Vector3(GetRandomPosition(RandomStartModifier.x) + _v.x, GetRandomPosition(RandomStartModifier.y) + _v.y, _kludgeFloat);
-        _v = _randCords;
-
-        return _v;
+        return new Vector3(GetRandomPosition(RandomStartModifier.x) + _v.x, GetRandomPosition(RandomStartModifier.y) + _v.y, _kludgeFloat);
     }
 
 

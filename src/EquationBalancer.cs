@@ -162,9 +162,7 @@ public class EquationBalancer : MonoBehaviour {
 	{
 		// This maps var linearly: at var equal to min the result is scaleMin. The slope is 3
 		// divided by the product of the input span and the output span.
-		float result = (((var - min) / ((max - min) * (scaleMax - scaleMin) / 3f)) + scaleMin);
-		
-		return result;
+		return (var - min) / ((max - min) * (scaleMax - scaleMin) / 3f) + scaleMin;
 	}
 
 	void Reset()

@@ -502,8 +502,7 @@ public class Game : MonoBehaviour {
         yield return new WaitForSeconds(instance.options.delayTimes.timeToShowFader);
 
 		for(int i = 0; i < levels.Length; i++) {
-			Level tempObject = levels[i];
-			tempObject.gameObject.SetActive(false);
+			levels[i].gameObject.SetActive(false);
 		}
 
         //Destroying Every Object in the sections to be deleted slab and stopping all coroutines

@@ -29,7 +29,6 @@ public class LL_SparkMaker : MonoBehaviour {
 			{
 				if(ion1 != ion2)
 				{
-					float temp = GetF(ion1, ion2);
 					CheckForSpark(ion1, ion2);
 				}
 			}
@@ -51,12 +50,10 @@ public class LL_SparkMaker : MonoBehaviour {
 			v1 = new Vector3(ion1.transform.position.x, ion1.transform.position.y, 0);
 			v2 = new Vector3(ion2.transform.position.x, ion2.transform.position.y, 0);
 		}
-		float answer;
 		float d2 = (v2 - v1).sqrMagnitude;
 		// Coulomb-like product over squared distance; opposite charges give a negative value. Ions
 		// at the same spot make d2 zero and the result infinite.
-		answer = (Game.instance.kMod + localKMod) * ((ion1.charge * ion2.charge) / d2);
-		return answer;
+		return (Game.instance.kMod + localKMod) * ((ion1.charge * ion2.charge) / d2);
 	}
 
 	public bool CheckForSpark(SL_Ion start, SL_Ion target)

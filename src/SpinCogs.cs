@@ -68,7 +68,6 @@ public class SpinCogs : MonoBehaviour {
         // Each coroutine ends on the first frame after Stop clears play.
         while (play)
         {
-            float animSpeed = 0.0f;
             if (g.GetComponent<AnimatedTexture>() != null)
             {
                 AnimatedTexture e = g.GetComponent<AnimatedTexture>();

@@ -108,10 +108,8 @@ public class WELVEVELData : MonoBehaviour
 	
 	private void LogJSON(List<LogObject> _lo)
 	{
-		string jString = string.Empty;
 		StreamWriter _sWriter = new StreamWriter(Application.persistentDataPath + "/test.json");
 		JsonTextWriter _jWriter = new JsonTextWriter(_sWriter);
-		jString = JsonConvert.SerializeObject(_lo);
 		_JSONSerializer.Serialize(_jWriter, _lo);
 		_jWriter.Close();
 		_sWriter.Close();
@@ -205,9 +203,7 @@ public class WELVEVELData : MonoBehaviour
 	{
 		// The ID joins a dotted UTC stamp with the machine ID. It needs instance to have woken
 		// first.
-		string idName = WELVEVELData.GetTimeStamp() + "." + WELVEVELData.instance.machineID;
-		
-		return idName;
+		return WELVEVELData.GetTimeStamp() + "." + WELVEVELData.instance.machineID;
 	}
 
 	public static string GetTimeStamp()
