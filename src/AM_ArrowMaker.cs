@@ -51,19 +51,19 @@ public class AM_ArrowMaker : MonoBehaviour {
 						lastLocationSave = Time.time;
 					}
 					//Stretch and point the arrow to show length
-					float testl = Vector3.Distance(Camera.main.ScreenToWorldPoint(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].position), newArrow.transform.position);
+					float arrowLength = Vector3.Distance(Camera.main.ScreenToWorldPoint(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].position), newArrow.transform.position);
 					// Length is floored at 0.1 so the arrow never shrinks to nothing.
-					arrowParam.Stretch(Mathf.Max(testl,.1f));
+					arrowParam.Stretch(Mathf.Max(arrowLength,.1f));
 					Vector3 mousePos = Camera.main.ScreenToWorldPoint(WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].position);
 					Vector3 meterPos = level.meter != null ? level.meter.transform.position : Vector3.zero;
 					Vector3 arrowPos = newArrow.transform.position;
 					// With the cursor on the start point there is no direction to face.
-					if (testl > .01f) {
+					if (arrowLength > .01f) {
 						arrowParam.LookAt(mousePos);
 					}
 					if (level.meter != null) {
 						// Shown in unit lengths: 3 world units with a unit length of 1.5 reads 2.
-						level.meter.meterValue = testl / level.HowLongIsAOneUnitVector;
+						level.meter.meterValue = arrowLength / level.HowLongIsAOneUnitVector;
 						
 						// The meter eases to the side away from the cursor; equal heights leave it
 						// in place.

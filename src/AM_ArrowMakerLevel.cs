@@ -322,26 +322,26 @@ public class AM_ArrowMakerLevel : Level
     public bool CompareArrows(AM_ArrowParameters arrow1, AM_ArrowParameters arrow2)
     {
         //Cast to Vector3 for comparison
-        Vector3 t1 = new Vector3(arrow1.head.transform.position.x, arrow1.head.transform.position.y, 0);
-        Vector3 t2 = new Vector3(arrow2.head.transform.position.x, arrow2.head.transform.position.y, 0);
-        Vector3 h1 = new Vector3(arrow1.transform.position.x,      arrow1.transform.position.y, 0);
-        Vector3 h2 = new Vector3(arrow2.transform.position.x,      arrow2.transform.position.y, 0);
-        if (Vector3.SqrMagnitude(t1 - t2) < (fidgitRoom * fidgitRoom) && Vector3.SqrMagnitude(h1 - h2) < (fidgitRoom * fidgitRoom))
+        Vector3 head1 = new Vector3(arrow1.head.transform.position.x, arrow1.head.transform.position.y, 0);
+        Vector3 head2 = new Vector3(arrow2.head.transform.position.x, arrow2.head.transform.position.y, 0);
+        Vector3 tail1 = new Vector3(arrow1.transform.position.x,      arrow1.transform.position.y, 0);
+        Vector3 tail2 = new Vector3(arrow2.transform.position.x,      arrow2.transform.position.y, 0);
+        if (Vector3.SqrMagnitude(head1 - head2) < (fidgitRoom * fidgitRoom) && Vector3.SqrMagnitude(tail1 - tail2) < (fidgitRoom * fidgitRoom))
         {
-            if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_CorrectAnswer", "CH:" + t1.ToString() + "|CT:" + h1.ToString() + "|TH:" + t2.ToString() + "TT:" + h2.ToString()); }
+            if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_CorrectAnswer", "CH:" + head1.ToString() + "|CT:" + tail1.ToString() + "|TH:" + head2.ToString() + "TT:" + tail2.ToString()); }
             return true;
         }
 
         // If the drawn head is across the atom on both x and y from the correct head, the arrow is
         // in the diagonally opposite quadrant, so the quadrant hint is shown. Nothing here hides
         // it again. LoadAtom does.
-        if (((t1.x < atom.transform.position.x && t2.x > atom.transform.position.x) || (t1.x > atom.transform.position.x && t2.x < atom.transform.position.x)) &&
-            ((t1.y < atom.transform.position.y && t2.y > atom.transform.position.y) || (t1.y > atom.transform.position.y && t2.y < atom.transform.position.y)))
+        if (((head1.x < atom.transform.position.x && head2.x > atom.transform.position.x) || (head1.x > atom.transform.position.x && head2.x < atom.transform.position.x)) &&
+            ((head1.y < atom.transform.position.y && head2.y > atom.transform.position.y) || (head1.y > atom.transform.position.y && head2.y < atom.transform.position.y)))
         {
             quadrantHint.SetActive(true);
         }
 
-        if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_IncorrectAnswer", "CH:" + t1.ToString() + "|CT:" + h1.ToString() + "|TH:" + t2.ToString() + "TT:" + h2.ToString()); }
+        if (WELVEVELData.instance != null) { WELVEVELData.instance.Log(Game.instance.userID, "AM_IncorrectAnswer", "CH:" + head1.ToString() + "|CT:" + tail1.ToString() + "|TH:" + head2.ToString() + "TT:" + tail2.ToString()); }
         return false;
     }
 

@@ -113,11 +113,11 @@ public class AssessmentLevelManager : MonoBehaviour {
 	void ConnectDots()  {
 		if (Input.GetMouseButton(0)) {
 			RaycastHit hit;
-			string num = targetCounter.ToString();
+			string expectedDotName = targetCounter.ToString();
 			// Checks the segment between the last two line points against the dot named with the
 			// next expected number, so dots must be crossed in order.
 			if (Physics.Linecast(lineDraw.GetPoint(1), lineDraw.GetPoint(2), out hit)) {
-				if (hit.collider.gameObject.name == num) {
+				if (hit.collider.gameObject.name == expectedDotName) {
 					Destroy(hit.collider.gameObject);
 					print ("we crossed a dot!");
 					targetCounter++;

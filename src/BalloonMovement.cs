@@ -22,7 +22,7 @@ public class BalloonMovement : MonoBehaviour {
 	public GameObject microBalloon;
 	public GameObject balloonEdge; //hair tips below this height touch the balloon
 	
-	private float[] m_avgSpeed;
+	private float[] recentSpeeds;
 	private float avgSpeed;
 	
 	private Vector3 displacement;
@@ -35,11 +35,11 @@ public class BalloonMovement : MonoBehaviour {
 	public bool x;
 	public bool y;
 	private float lastRubSound;
-	private int n;
+	private int speedIndex;
 	// Use this for initialization
 	void Start () {
-		// Ring buffer of the last 10 absolute speeds, with n as the write index.
-		m_avgSpeed = new float[10];
+		// Ring buffer of the last 10 absolute speeds, with speedIndex as the write index.
+		recentSpeeds = new float[10];
 		balloonStartPos = this.gameObject.transform.position;
 		
 		if(x) {
@@ -74,23 +74,23 @@ public class BalloonMovement : MonoBehaviour {
 			lastRubSound = Time.time;
 		}
 		
-		m_avgSpeed[n] = Mathf.Abs (balloonVelocity);
+		recentSpeeds[speedIndex] = Mathf.Abs (balloonVelocity);
 		// Must be updated after both uses above, or the next frame's step is measured from the
 		// wrong point.
 		lastPosition = this.transform.position;
 		
 		
 		avgSpeed = 0;
-		for( int i = 0; i < m_avgSpeed.Length; i ++ ) {
-			avgSpeed += m_avgSpeed[i];
+		for( int i = 0; i < recentSpeeds.Length; i ++ ) {
+			avgSpeed += recentSpeeds[i];
 		}
 		
-		n ++;
-		if( n >= m_avgSpeed.Length ) {
-			n = 0;
+		speedIndex ++;
+		if( speedIndex >= recentSpeeds.Length ) {
+			speedIndex = 0;
 		}
 		
-		avgSpeed = avgSpeed / m_avgSpeed.Length;
+		avgSpeed = avgSpeed / recentSpeeds.Length;
 		
 		foreach( GameObject hair in hairStrands ) {
 			hair.SendMessage( "SetSpeed", avgSpeed * electronMovementSpeedModifier );

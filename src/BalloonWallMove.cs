@@ -186,19 +186,19 @@ public class BalloonWallMove : MonoBehaviour {
 	/// </summary>
 	void MoveBalloonViaKinect(GameObject obj)
 	{
-		float lerpT = 0;
+		float armExtension = 0;
 		float armLength = WELVEVELInput.instance.users[0].armLength;
 		if(WELVEVELInput.instance.users[0].localSkeleton.RightShoulder.y - WELVEVELInput.instance.users[0].localSkeleton.RightHand.y < horizontalArmThreshold)
 		{
-			Vector3 handTemp = Vector3.Scale(WELVEVELInput.instance.users [0].localSkeleton.RightHand, new Vector3(1,0,0));
-			Vector3 shoulTemp = Vector3.Scale(WELVEVELInput.instance.users [0].localSkeleton.RightShoulder, new Vector3(1,0,0));
+			Vector3 handX = Vector3.Scale(WELVEVELInput.instance.users [0].localSkeleton.RightHand, new Vector3(1,0,0));
+			Vector3 shoulderX = Vector3.Scale(WELVEVELInput.instance.users [0].localSkeleton.RightShoulder, new Vector3(1,0,0));
 
 
 
-			lerpT = Vector3.Distance(shoulTemp, handTemp) / armLength;
-			Vector3 RaboveWall = new Vector3(((lerpT+ lerpT*kinectArmLengthCorrection) * wallDistance), 0, 0);
+			armExtension = Vector3.Distance(shoulderX, handX) / armLength;
+			Vector3 reachOffset = new Vector3(((armExtension+ armExtension*kinectArmLengthCorrection) * wallDistance), 0, 0);
 			Vector3 startMinusNeg = balloonStartPos - new Vector3(negativeMoveDistance, 0, 0);
-			Vector3 newPos = startMinusNeg + RaboveWall;
+			Vector3 newPos = startMinusNeg + reachOffset;
 
 			// A lerp factor of 1 snaps straight to the target, so there is no smoothing here.
 			obj.transform.position = Vector3.Lerp(obj.transform.position, new Vector3( Mathf.Clamp(newPos.x, balloonStartPos.x - negativeMoveDistance, balloonStartPos.x + wallDistance), balloonStartPos.y, balloonStartPos.z), 1);

@@ -16,7 +16,7 @@ public class ChargedParticle : MonoBehaviour {
     public bool massBasedOnCharge;
     public AL_Atom atom;
     public Material Atom2D;
-    float minDist;
+    float minSqDist;
 
     public bool isFree = true; // If not free, motion is prevented.
     public bool showCharge = true;
@@ -110,9 +110,9 @@ public class ChargedParticle : MonoBehaviour {
                 GetComponent<Rigidbody>().velocity = Game.instance.timeMod * GetComponent<Rigidbody>().velocity;
             } else {
                 velocity += forceVector / GetComponent<Rigidbody>().mass * Time.deltaTime;
-                // minDist is a squared distance, so it is compared with the squared scale; touching
+                // minSqDist is a squared distance, so it is compared with the squared scale; touching
                 // an opposite charge stops the manual motion.
-                if (minDist < this.transform.localScale.x * this.transform.localScale.x)
+                if (minSqDist < this.transform.localScale.x * this.transform.localScale.x)
                     velocity = Vector3.zero;
                 position += (velocity * Time.deltaTime);
             }
@@ -135,11 +135,11 @@ public class ChargedParticle : MonoBehaviour {
     }
 
     public Vector3 ForceOnParticle() {
-        Vector3 fieldVector = new Vector3(0.0f, 0.0f, 0.0f); // start with the 0 vector.
+        Vector3 sumForce = new Vector3(0.0f, 0.0f, 0.0f); // start with the 0 vector.
 
         // Large start value so any opposite-charge pair replaces it; it stays at this value when
         // no opposite charge exists.
-        minDist = 2000 * 1000;
+        minSqDist = 2000 * 1000;
         foreach (ChargedParticle particle in universe.particles) {
             if (particle == this) {
                 continue; // do not calculate a force between the same particle.
@@ -157,14 +157,14 @@ public class ChargedParticle : MonoBehaviour {
             direction.Normalize();
 
             if ((particle.charge < 0 && charge > 0) || (particle.charge > 0 && charge < 0)) {
-                minDist = Mathf.Min(minDist, sqDist);
+                minSqDist = Mathf.Min(minSqDist, sqDist);
             }
             forceVector = forceMag * direction;
 
-            fieldVector += forceVector; // add the vector to the running total.
+            sumForce += forceVector; // add the vector to the running total.
         }
 
-        return fieldVector;
+        return sumForce;
     }
 
     public void OnChange() {

@@ -94,7 +94,7 @@ public class ET_ChargedParticle : MonoBehaviour {
 	public Vector3 ForceOnParticle() {
 		Vector3 sumForce = new Vector3 (0, 0, 0);
 
-		minDist = 2000000;
+		minSqDist = 2000000;
 		foreach (ET_ChargedParticle active in universe.particles) {
 			if (active == this) {
 				continue;
@@ -102,15 +102,15 @@ public class ET_ChargedParticle : MonoBehaviour {
 			float D2 = (this.position - active.position).sqrMagnitude;
 			// Positive when the charges share a sign, pushing this particle away from the other.
 			// Example: kMod 4, charges +1 and -1, distance 2: 4 * (-1 / 4) = -1, a pull of 1.
-			float numerator = Game.instance.kMod * (this.charge * active.charge / D2);
+			float forceMagnitude = Game.instance.kMod * (this.charge * active.charge / D2);
 			Vector3 seperationDir = this.position - active.position;
 			float distance = Vector3.Distance(this.position, active.position);
 
 			seperationDir.Normalize ();
 			if ((active.charge < 0 && this.charge > 0) || (active.charge > 0 && this.charge < 0)) {
-				minDist = Mathf.Min (minDist, D2);
+				minSqDist = Mathf.Min (minSqDist, D2);
 			}
-			Vector3 forceOnThis = numerator * seperationDir;
+			Vector3 forceOnThis = forceMagnitude * seperationDir;
 			if (distance <= _DeadDistance) {
 				continue;
 			} else if (distance >= _FarDeadDistance) {
@@ -164,5 +164,5 @@ public class ET_ChargedParticle : MonoBehaviour {
 	private float lastForceTime;
 	private ET_DragIon dragIon;
 	private SphereCollider collider;
-	private float minDist;
+	private float minSqDist;
 }

@@ -153,16 +153,16 @@ public class EquationBalancer : MonoBehaviour {
 		R = Input.mousePosition.x/50;
 		Q2 = Random.Range (0f,50f);
 
-		float r2 = Mathf.Clamp(Mathf.Abs(_r), 0.00001f, 1000000000f);
-		E = _q2/ Mathf.Pow(r2, 1.5f);
+		float clampedR = Mathf.Clamp(Mathf.Abs(_r), 0.00001f, 1000000000f);
+		E = _q2/ Mathf.Pow(clampedR, 1.5f);
 				
 	}
 
-	float ScaleClamp(float var, float min, float max, float scaleMax, float scaleMin)
+	float ScaleClamp(float value, float min, float max, float scaleMax, float scaleMin)
 	{
-		// This maps var linearly: at var equal to min the result is scaleMin. The slope is 3
+		// This maps value linearly: at value equal to min the result is scaleMin. The slope is 3
 		// divided by the product of the input span and the output span.
-		return (var - min) / ((max - min) * (scaleMax - scaleMin) / 3f) + scaleMin;
+		return (value - min) / ((max - min) * (scaleMax - scaleMin) / 3f) + scaleMin;
 	}
 
 	void Reset()

@@ -16,7 +16,7 @@ public class FH_ChargedParticle : MonoBehaviour {
     public bool massBasedOnCharge;
     public FH_Atom atom;
     public Renderer Atom2D;
-    float minDist;
+    float minSqDist;
     public bool isActive = true;
     Vector3 storedVelocity = Vector3.zero;
 
@@ -127,7 +127,7 @@ public class FH_ChargedParticle : MonoBehaviour {
             } else {
                 storedVelocity = velocity;
                 velocity += forceVector / GetComponent<Rigidbody>().mass * Time.deltaTime;
-                if (minDist < this.transform.localScale.x * this.transform.localScale.x)
+                if (minSqDist < this.transform.localScale.x * this.transform.localScale.x)
                     velocity = Vector3.zero;
                 position += (velocity * Time.deltaTime);
             }
@@ -158,7 +158,7 @@ public class FH_ChargedParticle : MonoBehaviour {
     public Vector3 ForceOnParticle() {
         Vector3 fieldVector = new Vector3(0.0f, 0.0f, 0.0f); // start with the 0 vector.
 
-        minDist = 2000*1000;
+        minSqDist = 2000*1000;
         foreach (FH_ChargedParticle particle in universe.particles) {
             if (particle == this) {
                 continue; // do not calculate a force between the same particle.
@@ -180,7 +180,7 @@ public class FH_ChargedParticle : MonoBehaviour {
             direction.Normalize();
 
             if ((particle.charge < 0 && charge > 0) || (particle.charge > 0 && charge < 0)) {
-                minDist = Mathf.Min(minDist, sqDist);
+                minSqDist = Mathf.Min(minSqDist, sqDist);
             }
             forceVector = forceMag * direction;
 

@@ -92,19 +92,19 @@ public class FH_Universe : MonoBehaviour {
 			// Inverse-square field: for example kModifier 1 and charge 2 at distance 2 give
 			// 1*2/(2*2) = 0.5.
 			float distance = Vector3.Distance(position, particle.position);
-			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
+			float magnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
 			
-			Vector3 tempVector = (position - particle.position);
-			tempVector.Normalize();
+			Vector3 direction = (position - particle.position);
+			direction.Normalize();
 			
 			// The magnitude uses the absolute charge, so the sign is applied here by flipping the
 			// direction towards a negative charge.
 			if(particle.charge < 0)
 			{
-				tempVector *= -1;
+				direction *= -1;
 			}
 			
-			Vector3 addVector = accumulatedMagnitude * tempVector;
+			Vector3 addVector = magnitude * direction;
 			
 			accumulatedVector += addVector;
 		}

@@ -139,11 +139,11 @@ public class ForceMeter : MonoBehaviour {
         // 1234.5 that reads 1 2 . 3 E 2.
         if (Mathf.Abs(meterValue) > 99.998)
         {
-            string it = string.Format("{0:00.000}", Mathf.Abs(meterValue));
-            numbers[0].text = string.Empty + it[0];
-            numbers[1].text = string.Empty + it[1];
+            string digits = string.Format("{0:00.000}", Mathf.Abs(meterValue));
+            numbers[0].text = string.Empty + digits[0];
+            numbers[1].text = string.Empty + digits[1];
             numbers[2].text = ".";
-            numbers[3].text = string.Empty + it[2];
+            numbers[3].text = string.Empty + digits[2];
             numbers[4].fontSize = 40;
             numbers[4].text = "E";
             numbers[4].GetComponent<Renderer>().material.color = Color.red;
@@ -158,15 +158,15 @@ public class ForceMeter : MonoBehaviour {
         {
             // The digits fill the counters in order, and any extra counters show "0". For 3.5 that
             // reads 0 3 . 5 0 0. The # adds a fourth decimal only when it is non-zero.
-            string it = string.Format("{0:00.000#}", Mathf.Abs(meterValue));
+            string digits = string.Format("{0:00.000#}", Mathf.Abs(meterValue));
             numbers[4].GetComponent<Renderer>().material.color = Color.yellow;
             numbers[5].GetComponent<Renderer>().material.color = Color.yellow;
             numbers[4].fontSize = 60;
             for (int i = 0; i < numbers.Length; i++)
             {
-                if (it.Length > i)
+                if (digits.Length > i)
                 {
-                    numbers[i].text = string.Empty + it[i];
+                    numbers[i].text = string.Empty + digits[i];
                 }
                 else
                 {

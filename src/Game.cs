@@ -163,9 +163,9 @@ public class Game : MonoBehaviour {
         }
     }
 
-    void PrintLogs(string _ls, string _st, LogType type)
+    void PrintLogs(string _logString, string _stackTrace, LogType type)
     {
-        DebugPanel.text = _ls + " \\n " + _st;
+        DebugPanel.text = _logString + " \\n " + _stackTrace;
     }
 
 

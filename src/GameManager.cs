@@ -235,8 +235,8 @@ public class GameManager : MonoBehaviour {
 
     void MouseClick()
     {
-        Ray blah = Camera.main.ScreenPointToRay(Input.mousePosition);
-        if (Physics.Raycast(blah, out hit))
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        if (Physics.Raycast(ray, out hit))
         {
                  if (hit.collider.gameObject.GetComponent<ChargedParticle>() != null)
                 { 

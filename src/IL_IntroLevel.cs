@@ -53,8 +53,8 @@ public class IL_IntroLevel : Level {
 
     }
 
-	public void ChangeMode(UnityEngine.UI.Dropdown _t) {
-		if(_t.value == 0) {
+	public void ChangeMode(UnityEngine.UI.Dropdown _dropdown) {
+		if(_dropdown.value == 0) {
 			PlayerPrefs.SetInt("TutorialMode", 1);
 			Game.instance.options.TutorialMode = true;
 			Debug.Log (Game.instance.options.TutorialMode);

@@ -61,8 +61,8 @@ public class LL_ShockableObject : MonoBehaviour {
 		
 		// feedbackText must be set and carry ShrinkMoveToTarget; the flying text heads toward the
 		// countdown display.
-		GameObject target = Instantiate(feedbackText, transform.position, Quaternion.identity) as GameObject;
-		ShrinkMoveToTarget smtt = target.GetComponent<ShrinkMoveToTarget>();
+		GameObject feedback = Instantiate(feedbackText, transform.position, Quaternion.identity) as GameObject;
+		ShrinkMoveToTarget smtt = feedback.GetComponent<ShrinkMoveToTarget>();
 		smtt.target = level.countDown.transform;
 
 		// A miss costs ten seconds; LightningLevel.Update ends the level once the timer reaches

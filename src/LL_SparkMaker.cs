@@ -65,12 +65,12 @@ public class LL_SparkMaker : MonoBehaviour {
 		{
 			BalanceCharges(start, target);
 			
-			GameObject prefab = Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject sparkObject = Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			
 			// Spark thickness grows with force: force -20 adds -2.1 to x and y scale, so a
 			// stronger (more negative) force gives a smaller scale.
-			prefab.transform.localScale +=  new Vector3(0 + ((0.1f * force) - 0.1f), 0 + ((0.1f * force) - 0.1f), 0);
-			SL_Spark spark = prefab.GetComponent<SL_Spark>();
+			sparkObject.transform.localScale +=  new Vector3(0 + ((0.1f * force) - 0.1f), 0 + ((0.1f * force) - 0.1f), 0);
+			SL_Spark spark = sparkObject.GetComponent<SL_Spark>();
 			spark.startPoint = start.transform.position;
 			spark.endPoint = target.transform.position;
 			

@@ -98,9 +98,9 @@ public class LightningLevel : Level {
 			Destroy(dragon.gameObject);
 		}
 		
-		GameObject prefab = Instantiate(dragonPrefab, dragonStartPosition, Quaternion.identity) as GameObject;
-		prefab.transform.parent = this.transform;
-		dragon = prefab.GetComponent<LL_Dragon>();
+		GameObject dragonObject = Instantiate(dragonPrefab, dragonStartPosition, Quaternion.identity) as GameObject;
+		dragonObject.transform.parent = this.transform;
+		dragon = dragonObject.GetComponent<LL_Dragon>();
 		dragon.level = this;
 		
 		
@@ -357,7 +357,7 @@ public class LightningLevel : Level {
 	{
 		
 		int sec = (int)(secondsRemaining);
-		int mil = (int) ((secondsRemaining - sec) * 100);
+		int hundredths = (int) ((secondsRemaining - sec) * 100);
 		int min = sec / 60;
 		sec %= 60;
 		
@@ -368,9 +368,9 @@ public class LightningLevel : Level {
 		if(sec < 10)
 			countDown.text += "0";
 		countDown.text += sec + ":";
-		if(mil < 10)
+		if(hundredths < 10)
 			countDown.text += "0";
-		countDown.text += mil;
+		countDown.text += hundredths;
 		
 	}
 

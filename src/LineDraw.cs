@@ -64,10 +64,10 @@ public class LineDraw : MonoBehaviour {
 			
 			//creates a dot for the "mouse"
 			Vector3 pos = Input.mousePosition + (new Vector3 (0, 0, 10));
-			Vector3 screenPos = thisCamera.ScreenToWorldPoint (pos);
+			Vector3 worldPos = thisCamera.ScreenToWorldPoint (pos);
 				Destroy (mouseDot);
 				mouseDot = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-				mouseDot.transform.position = screenPos;
+				mouseDot.transform.position = worldPos;
 				mouseDot.transform.localScale *=0.7f;
 				
 				if (mouseDotColor > 0) {
@@ -131,8 +131,8 @@ public class LineDraw : MonoBehaviour {
 		Vector3 pos = Input.mousePosition + (new Vector3 (0, 0, 10));
 		// Forces depth 10 so all points lie in one plane in front of the camera.
 		pos.z = 10f;
-		Vector3 screenPos = thisCamera.ScreenToWorldPoint(pos);
-		float distance = Vector3.Distance(lastPos, screenPos);
+		Vector3 worldPos = thisCamera.ScreenToWorldPoint(pos);
+		float distance = Vector3.Distance(lastPos, worldPos);
 		// Points closer than threshold to the last one are dropped, keeping the line from filling
 		// up while the mouse is still.
 		if (distance <= threshold) {
@@ -141,26 +141,26 @@ public class LineDraw : MonoBehaviour {
 
 		//move mouseDot
 		if (mouseDot != null) {
-			mouseDot.transform.position = screenPos;
+			mouseDot.transform.position = worldPos;
 		}
 		
-		lastPos = screenPos;
+		lastPos = worldPos;
 		
 		if (linePoints == null) {
 			linePoints = new List<Vector3>();
 		}
-		linePoints.Add(screenPos);
+		linePoints.Add(worldPos);
 		
 		//EXAMINE
-		float px = screenPos.x;
-		float py = screenPos.y;
-		float pz = screenPos.z;
+		float px = worldPos.x;
+		float py = worldPos.y;
+		float pz = worldPos.z;
 		if (WELVEVELData.instance != null) {
 			WELVEVELData.instance.Log(Game.instance.userID, "AS_LineDraw", px+"~"+py+"~"+pz);
 		}
 		
 		
-		GameObject sphere = (GameObject)Instantiate(spherePrefab, screenPos, Quaternion.identity);
+		GameObject sphere = (GameObject)Instantiate(spherePrefab, worldPos, Quaternion.identity);
 		// Tagged "line" so Reset deletes it along with the lines.
 		sphere.tag = "line";
 		

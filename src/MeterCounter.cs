@@ -19,12 +19,12 @@ public class MeterCounter : MonoBehaviour {
             else
                 goalChargeSign.text = string.Empty;
 
-            string it = string.Format("{0:00.000}", Mathf.Abs(num));
+            string digits = string.Format("{0:00.000}", Mathf.Abs(num));
             // The last character is skipped: 3.5 formats to "03.500", and five counters get 0 3 .
             // 5 0. Values of 100 or more need more counters.
-            for (int i = 0; i < it.Length - 1; i++)
+            for (int i = 0; i < digits.Length - 1; i++)
             {
-                goalText[i].text = string.Empty + it[i];
+                goalText[i].text = string.Empty + digits[i];
             }
         }
     }

@@ -104,8 +104,8 @@ public class TextCardDeck : MonoBehaviour {
 		PreviousCard(false);
 	}
 
-	public void PreviousCard(bool forceNext){
-		if( !forceNext && (GetComponent<AudioSource>().time != 0 && audioMustFinishBeforeAdvancing) ){
+	public void PreviousCard(bool forcePrevious){
+		if( !forcePrevious && (GetComponent<AudioSource>().time != 0 && audioMustFinishBeforeAdvancing) ){
 			if(Game.instance.sounds.failToAdvanceTextCard != null){
 				AudioSource.PlayClipAtPoint(Game.instance.sounds.failToAdvanceTextCard, Camera.main.transform.position, Game.instance.options.FXVolume);
 			}

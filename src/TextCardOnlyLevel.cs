@@ -58,15 +58,15 @@ public class TextCardOnlyLevel : Level {
 		if( WELVEVELInput.instance.mouseMode ){
 			// Passing true also finds inactive buttons, which is needed to switch them back on.
 			TextCardButton[] buttons = deck.gameObject.GetComponentsInChildren<TextCardButton>(true);
-			for(int cardCount = 0; cardCount < buttons.Length; cardCount++) {
-				buttons[cardCount].gameObject.SetActive(true);
+			for(int buttonIndex = 0; buttonIndex < buttons.Length; buttonIndex++) {
+				buttons[buttonIndex].gameObject.SetActive(true);
 			}
 			WELVEVELInput.instance.ShowCursor();
 		}
 		else {
 			TextCardButton[] buttons = deck.gameObject.GetComponentsInChildren<TextCardButton>();
-			for(int cardCount = 0; cardCount < buttons.Length; cardCount++) {
-				buttons[cardCount].gameObject.SetActive(false);
+			for(int buttonIndex = 0; buttonIndex < buttons.Length; buttonIndex++) {
+				buttons[buttonIndex].gameObject.SetActive(false);
 			}
 			WELVEVELInput.instance.HideCursor();
 		}

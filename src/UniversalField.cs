@@ -89,19 +89,19 @@ public class UniversalField : MonoBehaviour {
 			float distance = Vector3.Distance(position, particle.position);
 			// The field falls off with the square of distance: charge 3 at distance 3 with
 			// kModifier 1 gives 3/9, about 0.33.
-			float accumulatedMagnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
+			float magnitude = (GameManager.kModifier * Mathf.Abs(particle.charge)) / (distance * distance);
 			
-			Vector3 tempVector = (position - particle.position);
-			tempVector.Normalize();
+			Vector3 direction = (position - particle.position);
+			direction.Normalize();
 			
 			// The magnitude uses the absolute charge, so the direction is reversed here to point
 			// towards negative charges.
 			if(particle.charge < 0)
 			{
-				tempVector *= -1;
+				direction *= -1;
 			}
 			
-			Vector3 addVector = accumulatedMagnitude * tempVector;
+			Vector3 addVector = magnitude * direction;
 			
 			accumulatedVector += addVector;
 		}
