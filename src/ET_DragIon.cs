@@ -29,7 +29,7 @@ public class ET_DragIon : MonoBehaviour
 
     }
 
-    private float GetRandomPosition(float _b)
+    private float GetRandomOffset(float _b)
     {
         return Random.Range(-_b, _b);
     }
@@ -38,7 +38,7 @@ public class ET_DragIon : MonoBehaviour
     {
         // x and y each shift by up to RandomStartModifier on that axis. For example, 1.5 gives a
         // shift within -1.5 to 1.5. z is always _kludgeFloat.
-        return new Vector3(GetRandomPosition(RandomStartModifier.x) + _v.x, GetRandomPosition(RandomStartModifier.y) + _v.y, _kludgeFloat);
+        return new Vector3(GetRandomOffset(RandomStartModifier.x) + _v.x, GetRandomOffset(RandomStartModifier.y) + _v.y, _kludgeFloat);
     }
 
 

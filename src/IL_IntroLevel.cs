@@ -109,7 +109,7 @@ public class IL_IntroLevel : Level {
 
     #endregion
 
-    #region Custom Variables
+    #region Custom Functions
 
     public string GenerateUserIDFromTimestamp()
     {

@@ -70,9 +70,6 @@ public class LightningLevel : Level {
 	public void Start()
 	{
 		allBackgroundIons = background.GetComponentsInChildren<SL_Ion>();
-		foreach(SL_Ion ion in allBackgroundIons)
-		{
-		}
 		UpdateTimer();
 	}
 	

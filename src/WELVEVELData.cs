@@ -106,11 +106,11 @@ public class WELVEVELData : MonoBehaviour
 		return Log("null", eventName, eventData);
 	}
 	
-	private void LogJSON(List<LogObject> _lo)
+	private void LogJSON(List<LogObject> _logObjects)
 	{
 		StreamWriter _sWriter = new StreamWriter(Application.persistentDataPath + "/test.json");
 		JsonTextWriter _jWriter = new JsonTextWriter(_sWriter);
-		_JSONSerializer.Serialize(_jWriter, _lo);
+		_JSONSerializer.Serialize(_jWriter, _logObjects);
 		_jWriter.Close();
 		_sWriter.Close();
 	}
