@@ -29,8 +29,6 @@ public sealed class ApiServer : IDisposable
 			m = Regex.Match(line, @"Now listening on: (http://127\.0\.0\.1:\d+)");
 		Assert.True(m.Success, "the ApiServer did not start");
 		HttpClient.DefaultProxy = new WebProxy(m.Groups[1].Value);
-		// A first request warms the server, so a game's sign-in ends within the four seconds it waits.
-		using (HttpClient client = new HttpClient()) client.PostAsync("http://dev.studio.example/api/users/authenticate", null).Wait();
 	}
 
 	public string Stored(string path) { string f = Path.Combine(Data, path); return File.Exists(f) ? File.ReadAllText(f) : null; }
@@ -48,11 +46,11 @@ public class WebTests
 {
 	static WebSession Session() { return Host.Find("ServerConnector").GetComponent<WebSession>(); }
 
-	/// <summary>Runs frames until the condition holds, giving the requests real time to end.</summary>
+	/// <summary>Runs frames at the pace of real time (0.02 s each) until the condition holds, as in play.</summary>
 	static void Served(Func<bool> condition)
 	{
 		DateTime end = DateTime.Now.AddSeconds(20);
-		while (!condition() && DateTime.Now < end) { Host.Frame(); System.Threading.Thread.Sleep(2); }
+		while (!condition() && DateTime.Now < end) { Host.Frame(); System.Threading.Thread.Sleep(20); }
 		Assert.True(condition(), "not served in time");
 	}
 
